@@ -1,0 +1,58 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Base;
+using TMPro;
+
+/// <summary>
+/// This formats one currency amount into a TextMeshPro label, followed by a sprite tag.
+/// </summary>
+public class UICurrencyWidget
+{
+    private TextMeshProUGUI _txCurrency = null;
+
+    #region Public
+    public void Init(Transform root)
+    {
+        Transform text = root.Find("Text");
+
+        // Reflesh writes to the label found here, so the root needs a Text child.
+        if (text != null)
+        {
+            this._txCurrency = text.GetComponent<TextMeshProUGUI>();
+        }
+    }
+    public void Reflesh(int currencyType, int currencyCount)
+    {
+        UIMainMenuPanel mainMenuPanel = Game.UIPanelMgr.GetPanel(UIMainMenuPanel.ID) as UIMainMenuPanel;
+
+        // (Integer part)
+        // appears when values are x >= 1000000
+        float middlePart = Mathf.Floor(currencyCount / 1000000);
+
+        // appears when values are 1000 <= x < 1000000
+        float smallPart = Mathf.Floor((currencyCount % 1000000) / 1000);
+
+        // appears when values are x < 1000
+        float zeroPart = currencyCount % 1000; // last 3 digits
+
+        string fullValue = string.Empty;
+        if (middlePart >= 1)
+        {
+            // The 000 format pads each group, so 1002003 shows as 1,002,003.
+            fullValue = string.Format("{0},{1:000},{2:000}", middlePart, smallPart, zeroPart);
+        }
+        else if (smallPart >= 1)
+        {
+            fullValue = string.Format("{0},{1:000}", smallPart, zeroPart);
+        }
+        else
+        {
+            // Negative counts also land here and print unformatted.
+            fullValue = string.Empty + currencyCount;
+        }
+
+        // The currency type is the sprite index. A count of 5 with type n gives "5 <sprite=n>".
+        this._txCurrency.text = fullValue + " <sprite=" + currencyType + ">";
+    }
+    #endregion
+}
