@@ -5,7 +5,6 @@ using System.Text;
 using UnityEngine;
 
 using Base;
-using CFG;
 public class App : StateMachine
 {
 	public Transform StartupObj;
@@ -43,8 +42,28 @@ public class App : StateMachine
 	static int _currencyCount = 0;
 	static Action<bool, int, int> _onCompleted = null;
 
+	/// <summary>
+	/// Pays in-game currency. Copper, silver and gold are taken when there is enough; any other
+	/// currency is not held by the archive and is reported unpaid.
+	/// </summary>
 	public static void Pay(int currencyType, int currencyCount, Action<bool, int, int> onCompleted)
 	{
+		_currencyType = currencyType;
+		_currencyCount = currencyCount;
+		_onCompleted = onCompleted;
+
+		bool paid = false;
+		int needCount = _currencyCount;
+		PlayerData playerData = (PlayerData)Framework.Model.GetData(PlayerData.ID);
+		if (_currencyType >= (int)PlayerArchive.CurrencyType.Copper && _currencyType <= (int)PlayerArchive.CurrencyType.Gold)
+		{
+			paid = playerData.CheckCurrency(_currencyType, _currencyCount, out needCount);
+			if (paid)
+			{
+				playerData.ChangeCurrency(_currencyType, -_currencyCount);
+			}
+		}
+		if (_onCompleted != null) _onCompleted(paid, _currencyType, needCount);
 	}
 
 	/// <summary>
@@ -83,6 +102,7 @@ public class App : StateMachine
 	{
 		LocalizationCfg.Init();
 		CarCfg.Init ();
+		StoreCfg.Init();
 	}
 
 	void InitModel()

@@ -51,7 +51,7 @@ public class Car : DynamicObject
     #region PUBLIC FUNC
 
     /// <summary>
-    /// Prepares settings, gear thresholds and the request only. Nothing is built here, and progress
+    /// Prepares settings, gear thresholds and the request, and starts loading the model. Progress
     /// starts at zero.
     /// </summary>
     public CarAsyncRequest InitAsync(int uid , CarSetting setting , Action<CreateCarResult> carCallback , object state)
@@ -81,6 +81,9 @@ public class Car : DynamicObject
             GearSpeeds[i] = Setting.Attribute.TopSpeed * Setting.Attribute.GearSpeedRatios[i];
         }
 
+        // The model arrives through the asset manager; Create builds the car from it.
+        ThisTransform = transform;
+        _loadRequest = Core.AssetMgr.LoadResourcesAsync(AssetPriorityLevel.Normal, Setting.AssetName, (lor) => (lor.AsyncState as Car).Create(), this);
         return _request;
     }
 
@@ -318,9 +321,9 @@ public class Car : DynamicObject
 
         // 创建每种控制器对象
         _controls = new CarControl[(int)CarSetting.CarControlType.MAX];
-        _controls[(int)CarSetting.CarControlType.Racer] = new CarRacerUserControl(this);
-        _controls[(int)CarSetting.CarControlType.Parkour] = new CarParkourUserControl(this);
-        _controls[(int)CarSetting.CarControlType.Traffic] = new CarNPCTrafficControl(this);
+        _controls[(int)CarSetting.CarControlType.RacerUser] = new CarRacerUserControl(this);
+        _controls[(int)CarSetting.CarControlType.ParkourUser] = new CarParkourUserControl(this);
+        _controls[(int)CarSetting.CarControlType.NPCTraffic] = new CarNPCTrafficControl(this);
         
         ThisCollider = obj.GetComponent<Collider>();
         if (ThisCollider == null)

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using DynamicObject;
+using CastRegion = DynamicObject.CastRegion;
 
 /// <summary>
 /// AI traffic: always drives forward, sometimes signals and changes lanes when the target lane is

@@ -15,6 +15,7 @@ public class CarSetting
         RacerUser,
         ParkourUser,
         NPCTraffic,
+        AI = NPCTraffic,
 
         MAX
     }

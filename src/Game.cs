@@ -26,5 +26,6 @@ public class Game
 
     public static void OnIdle()
     {
+        UIPanelMgr.OnIdle();
     }
 }

@@ -98,9 +98,7 @@ public partial class LocalData : Data
         if (Archive == null)
             return;
         Archive.Language = language;
-        // This reports Control, not Language, so observers filtering on Language are not told of a
-        // language change.
-        NotifyOptionsSubType = OptionsSubType.Control;
+        NotifyOptionsSubType = OptionsSubType.Language;
         Notify();
         App.SaveArchive(SaveKey, Archive);
     }

@@ -240,8 +240,6 @@ public class MenuState : State
 
         if (ObjSceneGarage != null)
             ObjSceneGarage.SetActive(showGarage);
-        if (ObjSceneGarage != null)
-            ObjSceneGarage.SetActive(!showGarage);
     }
 
     /// <summary>

@@ -134,7 +134,7 @@ public class NPCManager
                 ExtRacingCarDataNames.Add(carPrefabPath + extRacingCarDataNames[i]);
             }
             _onCompleted = onCompleted;
-            NpcRoot = GameObject.Find("GameApp/DP_Area/Root/DP_NPC").transform;
+            NpcRoot = Game.App.DP_NPC;
             // Rounding up keeps at least one AI slot whenever the percentage is above zero: 8 ×
             // 0.1 = 0.8 rounds up to 1, leaving 7 traffic cars.
             int poolCarsAiCount = Mathf.CeilToInt(PoolCars * NpcAIPercentage);
@@ -728,8 +728,25 @@ public class NPCManager
         AddNPCCar(createdCar, availIndex, true, _reverseLastRoadwayObj, _reverseLastRoadwayMileage);
     }
 
+    /// <summary>
+    /// Queues one car of the template with that control type and a traffic name; once built it is
+    /// parked in the cache.
+    /// </summary>
     private void CreateNPC(CarSetting.CarControlType controlType, int index)
     {
+        CarSetting setting = new CarSetting();
+        setting.Clone(_templateSetting);
+        setting.ControlType = controlType;
+        setting.AssetName = TrafficCarDataNames[index % TrafficCarDataNames.Count];
+        CreateCarTask task = new CreateCarTask();
+        task.Setting = setting;
+        task.CarCreatedEvent = (uid) =>
+        {
+            Car car = CarManager.Instance.GetCar(uid);
+            car.ThisTransform.SetParent(NpcRoot, false);
+            RemoveCar(car);
+        };
+        TaskMgr.AddTask(task);
     }
 
     private void AddNPCCar(Car curCar, int RoadwayLaneIndex, bool reverse, InfiniteRoadway roadway, float roadwayMileage)

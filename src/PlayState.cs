@@ -1,5 +1,6 @@
 using Base;
 
+using System.Collections.Generic;
 using UnityEngine;
 
 public class PlayState : State
@@ -30,19 +31,50 @@ public class PlayState : State
             setting.Attribute.TopSpeed = 30;
             setting.Attribute.Handling = 10;
             setting.ControlType = CarSetting.CarControlType.RacerUser;
+            setting.IsPlayer = true;
 
             // The car is created only after the scene finishes loading, so it spawns into the new
             // scene.
-            CarManager.Instance.CreateCar(setting);
+            CarManager.Instance.PlayerUID = CarManager.Instance.CreateCar(setting);
 
             Game.UIPanelMgr.HidePanel(UILoadingPanel.ID);
+
+            AreaManager.Instance.Init(Game.App.StartupObj.Find("DP_Area/Root"), new List<string>() { "Scene/Area/" + levelName },
+                PassModeTemplate.NCd_NCp_NTp, new List<PassCfgInfo>(), CarManager.Instance.PlayerUID, OnAreaCreated, null);
         }, null);
 
     }
+
+    /// <summary>
+    /// Puts the player's car on the first block's roadway and starts it, the area, impacts and
+    /// traffic.
+    /// </summary>
+    void OnAreaCreated(CreateAreaResult result)
+    {
+        Car player = CarManager.Instance.GetCar(CarManager.Instance.PlayerUID);
+        player.CurStatus.Roadway = AreaManager.Instance.GetBlock(0).Roadway;
+        player.CurStatus.RoadwayHorizontal = InfiniteRoadway.LaneHorizontals[1];
+        player.CurStatus.RoadwayLaneIndex = 1;
+        player.CanControl = true;
+        player.Play();
+        AreaManager.Instance.Start(player.CurStatus.Roadway.GetPoint(0f));
+        ImpactManager.Instance.Start();
+        NPCManager.Instance.Init(CarCfg.GetNPCCarSetting(string.Empty), NPCCarNames, new List<string>(), new List<string>(),
+            new List<string>(), new List<string>(), () => { NPCManager.Instance.Start(); });
+    }
+
+    /// <summary>
+    /// The traffic cars under Car/NPCCar/.
+    /// </summary>
+    static readonly List<string> NPCCarNames = new List<string>() { "NPCCar_1", "NPCCar_2" };
 	public override void Exit ()
 	{
 	}
 	public override void OnIdle ()
 	{
+        AreaManager.Instance.OnIdle();
+        CarManager.Instance.OnIdle();
+        NPCManager.Instance.OnIdle();
+        ImpactManager.Instance.OnIdle();
 	}
 }

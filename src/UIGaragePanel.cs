@@ -5,7 +5,6 @@ using Base;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using CFG;
 
 /// <summary>
 /// Garage panel that refreshes only on PlayerData changes and only while it is showing.

@@ -86,6 +86,14 @@ public class XluaScriptImpl : ScriptImpl
         if (_luaenv != null)
         {
             var table = _luaenv.Global.Get<LuaTable>(tableName);
+            if (table != null)
+            {
+                var func = table.Get<LuaFunction>(functionName);
+                if (func != null)
+                {
+                    func.Call(args);
+                }
+            }
         }
     }
 
@@ -111,6 +119,10 @@ public class XluaScriptImpl : ScriptImpl
         if (_luaenv != null)
         {
             var table = _luaenv.Global.Get<LuaTable>(tableName);
+            if (table != null)
+            {
+                table.Set(propertyName, value);
+            }
         }
     }
 }

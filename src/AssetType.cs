@@ -1,0 +1,8 @@
+/// <summary>
+/// Where LoadAssetTask reads its asset from.
+/// </summary>
+public enum AssetType
+{
+    Bundle,
+    Resource,
+}
