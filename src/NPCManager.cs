@@ -756,6 +756,7 @@ public class NPCManager
             return;
         }
         curCar.CurStatus.RoadwayLaneIndex = RoadwayLaneIndex;
+        curCar.CurStatus.RoadwayHorizontal = InfiniteRoadway.LaneHorizontals[RoadwayLaneIndex];
         curCar.Reverse = reverse;
         curCar.CurStatus.Roadway = roadway;
         curCar.CurStatus.RoadwayMileage = roadwayMileage;
