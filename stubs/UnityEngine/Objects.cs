@@ -259,7 +259,6 @@ namespace UnityEngine
             if (list == null) return;
             list.Remove(this);
             list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
-            Engine.ChildrenChanged(_parent);
         }
 
         /// <summary>Finds a child by name or relative slash path, active or not.</summary>
