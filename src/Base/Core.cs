@@ -12,7 +12,6 @@ namespace Base
         public static AssetManager AssetMgr;
         public static ADSManager ADSMgr;
         public static ScriptImpl ScriptImpl;
-        public static bool ExecuteLua;
 
         /// <summary>
         /// onCompleted runs once the script backend's Init has finished.
@@ -20,7 +19,6 @@ namespace Base
         public static void InitAsync(CoreSetting setting, Action onCompleted)
         {
             RootObject = setting.RootObject;
-            ExecuteLua = setting.ExecuteLua;
             AssetMgr = new AssetManager();
             ADSMgr = new ADSManager();
             ScriptImpl = setting.ScriptMgrImpl;

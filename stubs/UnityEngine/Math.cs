@@ -239,7 +239,6 @@ namespace UnityEngine
         public static int Abs(int i) { return Math.Abs(i); }
         public static float Max(float a, float b) { return a > b ? a : b; }
         public static int Max(int a, int b) { return a > b ? a : b; }
-        public static float Min(float a, float b) { return a < b ? a : b; }
         public static float Floor(float f) { return (float)Math.Floor(f); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
         public static float Clamp(float v, float min, float max) { return v < min ? min : (v > max ? max : v); }
@@ -296,9 +295,6 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random _random = new System.Random();
-
-        /// <summary>Reseeds the generator, as UnityEngine.Random.InitState does.</summary>
-        public static void InitState(int seed) { _random = new System.Random(seed); }
 
         /// <summary>Integer range: min inclusive, max exclusive; min when the range is empty.</summary>
         public static int Range(int min, int max) { return max > min ? _random.Next(min, max) : min; }

@@ -2,7 +2,6 @@
 // Transform, with the hierarchy, Unity's null equality for destroyed objects, Instantiate and the
 // script messages. Not the engine: there is no renderer and no editor.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -207,7 +206,7 @@ namespace UnityEngine
         internal bool _started;
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         Transform _parent;
         internal readonly List<Transform> _children = new List<Transform>();
@@ -223,7 +222,6 @@ namespace UnityEngine
 
         public int childCount { get { return _children.Count; } }
         public Transform GetChild(int index) { return _children[index]; }
-        public IEnumerator GetEnumerator() { return _children.ToList().GetEnumerator(); }
 
         public void SetParent(Transform newParent) { SetParent(newParent, true); }
 
@@ -342,7 +340,6 @@ namespace UnityEngine
         public static void Frame()
         {
             Time.Advance();
-            Input.BeginFrame();
             var scripts = new List<MonoBehaviour>();
             foreach (var root in Roots.ToList())
                 foreach (var t in root.transform.Walk())

@@ -27,11 +27,9 @@ namespace UnityEngine
             foreach (var kv in source._textures) _textures[kv.Key] = kv.Value;
         }
 
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public void SetColor(string property, Color value) { _colors[property] = value; }
         public Color GetColor(string property) { return _colors.TryGetValue(property, out var c) ? c : Color.white; }
         public void SetTexture(string property, Texture value) { _textures[property] = value; }
-        public Texture GetTexture(string property) { return _textures.TryGetValue(property, out var t) ? t : null; }
     }
 
     public class Renderer : Component, ICopiedComponent

@@ -30,7 +30,6 @@ namespace UnityEngine
         /// <summary>Presses a key for the coming frame (the start's arguments or a test).</summary>
         public static void PressKey(KeyCode key) { _down.Add(key); }
         public static bool GetKeyDown(KeyCode key) { return _down.Contains(key); }
-        internal static void BeginFrame() { }
         internal static void EndFrame() { _down.Clear(); }
     }
 
@@ -70,7 +69,6 @@ namespace UnityEngine
             set { _persistentDataPath = value; PlayerPrefs.Reload(); }
         }
 
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
         public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
     }
 

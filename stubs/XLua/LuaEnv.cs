@@ -4,9 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Linq.Expressions;
-using System.Reflection;
-using System.Runtime.InteropServices;
 using KeraLua;
 
 namespace XLua
@@ -24,7 +21,7 @@ namespace XLua
         public LuaException(string message) : base(message) { }
     }
 
-    public class LuaEnv : IDisposable
+    public class LuaEnv
     {
         internal readonly KeraLua.Lua L;
         internal readonly ObjectTranslator translator;
@@ -122,8 +119,6 @@ return wrap, fnid";
             L.SetTop(top);
             throw new LuaException(msg);
         }
-
-        public void Dispose() { }
 
         int Print(IntPtr ptr)
         {

@@ -26,8 +26,6 @@ namespace XLua
         readonly Dictionary<(long, Type), Delegate> _delegates = new Dictionary<(long, Type), Delegate>();
         readonly HashSet<Type> _registering = new HashSet<Type>();
         int _userdataCacheRef;
-        internal Type RegisteringType;
-        internal int RegisteringClassTable;
 
         internal ObjectTranslator(LuaEnv env, IntPtr L)
         {
