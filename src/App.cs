@@ -120,6 +120,7 @@ public class App : StateMachine
         Game.UIPanelMgr.AddPanel(new UIGaragePanel());
         Game.UIPanelMgr.AddPanel(new UIStorePanel());
         Game.UIPanelMgr.AddPanel(new UIOptionsPanel ());
+        Game.UIPanelMgr.AddPanel(new UIPlayerPanel());
 	}
 	void InitController()
 	{

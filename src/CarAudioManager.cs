@@ -71,8 +71,19 @@ public class CarAudioManager : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// The engine note follows the revs, from the setting's minimum at idle to its maximum at the
+    /// shift RPM.
+    /// </summary>
     private void Update()
     {
         _taskMgr.Update();
+        if (_engine != null)
+        {
+            CarSetting.CarAudio audio = _car.Setting.Audio;
+            float revs = Mathf.InverseLerp(_car.Setting.Attribute.MotorIdleRPM, _car.Setting.Attribute.MotorShiftGearRPM, _car.MotorRPM);
+            _engine.pitch = Mathf.Lerp(audio.EnginePitchMin, audio.EnginePitchMax, revs);
+            _engine.volume = Mathf.Lerp(audio.EngineVolumeMin, audio.EngineVolumeMax, revs);
+        }
     }
 }

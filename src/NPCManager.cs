@@ -773,6 +773,7 @@ public class NPCManager
         {
             curCar.Setting.Attribute.TopSpeed = Instance.SpawnSetting.ReverseSpeedMax;
         }
+        curCar.CurAttribute.SpeedMax = curCar.Setting.Attribute.TopSpeed;
 
         if (null != curCar.TfBody)
         {
@@ -790,9 +791,9 @@ public class NPCManager
         }
 
 
-        curCar.ThisTransform.localPosition = Vector3.zero;
-        curCar.ThisTransform.localEulerAngles = Vector3.zero;
-        curCar.ThisTransform.localScale = Vector3.one;
+        curCar.TfCar.localPosition = Vector3.zero;
+        curCar.TfCar.localEulerAngles = Vector3.zero;
+        curCar.TfCar.localScale = Vector3.one;
         UnityEngine.Object.Destroy(curCar.ThisTransform.GetChild(0).GetComponent<Rigidbody>());
         curCar.ToggleCollision(true);
         curCar.Play();

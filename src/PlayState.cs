@@ -67,8 +67,16 @@ public class PlayState : State
     /// The traffic cars under Car/NPCCar/.
     /// </summary>
     static readonly List<string> NPCCarNames = new List<string>() { "NPCCar_1", "NPCCar_2" };
+	/// <summary>
+	/// Takes down the run Enter set going: the traffic goes back to its cache, the road and its
+	/// scene are unloaded and the player's car is destroyed.
+	/// </summary>
 	public override void Exit ()
 	{
+        NPCManager.Instance.Reset();
+        AreaManager.Instance.UnInit();
+        CarManager.Instance.DestroyCar(CarManager.Instance.PlayerUID);
+        Game.UIPanelMgr.HidePanel(UIPlayerPanel.ID);
 	}
 	public override void OnIdle ()
 	{

@@ -30,8 +30,7 @@ public class UILoadingPanel : UIPanel
         {
             ProgressData progressData = (ProgressData)Framework.Model.GetData(dataID);
             _imProgress.fillAmount = progressData.ProgressValue;
-            // The "f0" format rounds to whole numbers, so a 0 to 1 progress reads only 0 or 1.
-            _txProgress.text = progressData.ProgressValue.ToString("f0");
+            _txProgress.text = (progressData.ProgressValue * 100f).ToString("f0") + "%";
         }
     }
 

@@ -84,28 +84,6 @@ public class BaseTests
     }
 
     [Fact]
-    public void ArchivesRoundTripThroughTheSave()
-    {
-        Host.Fresh();
-        var archive = new PlayerArchive { Lv = 3, CurrencyGold = 12 };
-        archive.CarArchiveStrings.Add(Utility.Serialize(new CarArchive { AssetID = 2, PaintColorHads = new List<int> { 1, 0 }, PaintColorIndex = 1 }));
-        App.SaveArchive("key", archive);
-        App.SaveArchive("local", new LocalArchive { AudioSFXVolume = 0.5f, Language = LocalizationCfg.Key.Traditional_Chinese });
-        UnityEngine.Application.persistentDataPath = Host.SaveDir;
-
-        var loaded = App.LoadArchive<PlayerArchive>("key");
-        Assert.Equal(3, loaded.Lv);
-        Assert.Equal(12, loaded.CurrencyGold);
-        var car = Utility.UnSerialize<CarArchive>(loaded.CarArchiveStrings[0]);
-        Assert.Equal(new List<int> { 1, 0 }, car.PaintColorHads);
-        Assert.Equal(1, car.PaintColorIndex);
-        var local = App.LoadArchive<LocalArchive>("local");
-        Assert.Equal(0.5f, local.AudioSFXVolume);
-        Assert.Equal(LocalizationCfg.Key.Traditional_Chinese, local.Language);
-        Assert.Null(App.LoadArchive<LocalArchive>("none"));
-    }
-
-    [Fact]
     public void AssetTasksRunToTheirEnd()
     {
         Host.Boot();

@@ -53,7 +53,7 @@ ok, err = pcall(function() area:BlockChangedEvent('*', function() end) end)
         Assert.Equal("Block_0_0", lua.GetProperty("_G", "first"));
         Assert.Equal(false, lua.GetProperty("_G", "ok"));
         Assert.Contains("invalid arguments to AreaManager.BlockChangedEvent", (string)lua.GetProperty("_G", "err"));
-        Host.Frames(400);
+        Host.Frames(1100);
         Assert.Equal("Block_0_0", lua.GetProperty("changed", "first"));
     }
 

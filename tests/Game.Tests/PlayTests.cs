@@ -1,6 +1,9 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
 
 public class PlayTests
@@ -35,26 +38,39 @@ public class PlayTests
         car.OnIdle();
         Assert.Equal(2, car.CurStatus.Gear);
         Assert.Equal(530f, car.MotorRPM, 1);
+        Host.Frames(5);
+        var engine = car.TfCar.Find("AudioEngine").GetComponent<AudioSource>();
+        Assert.Equal(car.Setting.Audio.EnginePitchMin, engine.pitch);
         car.CurStatus.Speed = 90f;
-        car.OnIdle();
+        for (int i = 0; i < 50; i++) car.OnIdle();
         Assert.Equal(4, car.CurStatus.Gear);
+        Host.Frames(1);
+        Assert.Equal(car.Setting.Audio.EnginePitchMax, engine.pitch, 2);
+        Assert.Equal(car.Setting.Audio.EngineVolumeMax, engine.volume, 2);
         car.CurStatus.Speed = 10f;
         car.OnIdle();
         Assert.Equal(0, car.CurStatus.Gear);
     }
 
     [Fact]
-    public void RacerDrivesAndTheRoadHandsBlocksOver()
+    public void RacerSteersBrakesAndTheRoadHandsBlocksOver()
     {
         Car car = StartPlay();
         var changed = new List<string>();
         AreaManager.Instance.BlockChangedEvent += b => changed.Add(b.name);
-        UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetAxis("Vertical", 0f);
         Host.Frames(100);
         Assert.Equal(30f, car.CurStatus.Speed, 1);
         Assert.Equal(4, car.CurStatus.Gear);
         Assert.Equal(Vector3.zero, car.ThisTransform.position - Vector3.right * car.CurStatus.RoadwayHorizontal);
-        Host.Frames(300);
+        CrossPlatformInputManager.SetAxis("Horizontal", -1f);
+        Host.Frames(20);
+        Assert.True(car.CurStatus.RoadwayHorizontal < InfiniteRoadway.LaneHorizontals[1] - 0.1f);
+        CrossPlatformInputManager.SetAxis("Horizontal", 0f);
+        CrossPlatformInputManager.SetAxis("Vertical", -1f);
+        Host.Frames(20);
+        Assert.True(car.CurStatus.Speed < 28f);
+        CrossPlatformInputManager.SetAxis("Vertical", 0f);
+        Host.Frames(1100);
         Assert.Equal(new List<string> { "Block_0_0" }, changed);
         Assert.Equal("Block_0_1", AreaManager.Instance.GetBlock(0).name);
         Assert.Same(AreaManager.Instance.GetBlock(4).Roadway, AreaManager.Instance.GetBlock(5).Roadway.LastRoadway);
@@ -81,11 +97,11 @@ public class PlayTests
     }
 
     [Fact]
-    public void OneWayTrafficSpawnsAheadAvoidingTheLastTwoLanes()
+    public void OneWayTrafficSpawnsAheadAvoidingTheLastTwoLanesAndBrakesForTrafficAhead()
     {
         Car car = StartPlay();
         WaitForTraffic(3);
-        List<Car> traffic = Traffic();
+        List<Car> traffic = Traffic().OrderBy(c => car.RequestDistance(c)).ToList();
         Assert.True(traffic.Count >= 3);
         Assert.All(traffic, c => Assert.False(c.Reverse));
         Assert.All(traffic, c => Assert.True(car.RequestDistance(c) > 0f));
@@ -93,6 +109,16 @@ public class PlayTests
         Assert.NotEqual(lanes[0], lanes[1]);
         Assert.NotEqual(lanes[1], lanes[2]);
         Assert.NotEqual(lanes[0], lanes[2]);
+
+        // The nearer car is put 20 m behind the next one, in its lane, both faster than the limit.
+        Car behind = traffic[0], ahead = traffic[1];
+        behind.CurStatus.Speed = ahead.CurStatus.Speed = 20f;
+        behind.CurStatus.RoadwayHorizontal = ahead.CurStatus.RoadwayHorizontal;
+        ahead.RequestRoadway(-20f, out behind.CurStatus.Roadway, out behind.CurStatus.RoadwayMileage);
+        Host.Frames(5);
+        Assert.Equal(1f, behind.CurInput.Back);
+        Assert.True(ahead.CurStatus.Speed <= NPCManager.Instance.SpawnSetting.NpcTrafficSpeedMax);
+        Assert.True(behind.CurStatus.Speed < ahead.CurStatus.Speed);
     }
 
     [Fact]
@@ -107,38 +133,60 @@ public class PlayTests
     }
 
     [Fact]
-    public void TrafficLeftBehindIsRecycled()
+    public void TrafficLeftBehindIsRecycledAndSpawnsAheadAgain()
     {
         Car car = StartPlay();
-        WaitForTraffic(1);
-        Car first = Traffic()[0];
-        for (int i = 0; i < 1000 && first.IsStart; i++) Host.Frames(1);
-        Assert.False(first.IsStart);
-        Assert.True(first.TfCar.position.x > 10000f, first.TfCar.position.ToString() + first.ThisTransform.position);
-        Assert.True(car.CurStatus.RunMileage > 100f);
+        var log = new StringWriter();
+        TextWriter stdout = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            WaitForTraffic(1);
+            Car first = Traffic()[0];
+            for (int i = 0; i < 1000 && first.IsStart; i++) Host.Frames(1);
+            Assert.False(first.IsStart);
+            Assert.True(first.TfCar.position.x > 10000f);
+            Host.Frames(1500);
+        }
+        finally
+        {
+            Console.SetOut(stdout);
+        }
+        Assert.DoesNotContain("[Warning]", log.ToString());
+        Assert.True(car.CurStatus.RunMileage > 1000f);
+        Assert.True(Traffic().Count >= 3);
+        Assert.All(Traffic(), c => Assert.Equal(c.ThisTransform.position, c.TfCar.position));
     }
 
     [Fact]
-    public void AnImpactIsRaisedOnceAndRemovedWhenTheCarsPart()
+    public void ThePlayersCarRunningIntoTrafficRaisesOneImpact()
     {
-        Host.Boot();
-        var a = CarManager.Instance.GetCar(CarManager.Instance.CreateCar(new CarSetting { AssetName = "Car/NPCCar/NPCCar_1" }));
-        var b = CarManager.Instance.GetCar(CarManager.Instance.CreateCar(new CarSetting { AssetName = "Car/NPCCar/NPCCar_2" }));
+        Car car = StartPlay();
         var hits = new List<Car>();
-        a.ImpactCarEvent += hits.Add;
-        ImpactManager.Instance.Start();
-        var hit = new RaycastHit { collider = b.ThisCollider };
-        ImpactManager.Instance.Add(a.ThisTransform, hit);
-        ImpactManager.Instance.Add(a.ThisTransform, hit);
-        ImpactManager.Instance.OnIdle();
-        ImpactManager.Instance.OnIdle();
-        Assert.Equal(new List<Car> { b }, hits);
+        car.ImpactCarEvent += hits.Add;
+        for (int i = 0; i < 3000 && hits.Count == 0; i++) Host.Frames(1);
+        Assert.Single(hits);
+        Assert.Equal(car.CurStatus.RoadwayLaneIndex, hits[0].CurStatus.RoadwayLaneIndex);
+        Host.Frames(30);
+        Assert.Single(hits, hits[0]);
+    }
 
-        b.ThisTransform.position = new Vector3(0, 0, 50);
-        ImpactManager.Instance.OnIdle();
-        ImpactManager.Instance.OnIdle();
-        ImpactManager.Instance.Add(a.ThisTransform, hit);
-        ImpactManager.Instance.OnIdle();
-        Assert.Equal(2, hits.Count);
+    [Fact]
+    public void ASecondStartLeavesOnePlayerCarOnARoadThatFollowsIt()
+    {
+        Car first = StartPlay();
+        Host.Frames(300);
+        BlockObject firstBlock = AreaManager.Instance.GetBlock(0);
+        Host.Click(Game.UIPanelMgr.PanelRoot.parent, "UIMainMenuPanel/Bottom/BT_Start");
+        Assert.True(first == null);
+        Assert.True(firstBlock == null);
+        Assert.Empty(Traffic());
+        Host.Frames(100);
+        WaitForTraffic(1);
+        Assert.NotEmpty(Traffic());
+        Car car = CarManager.Instance.GetCar(CarManager.Instance.PlayerUID);
+        Assert.Same(AreaManager.Instance.GetBlock(0).Roadway, car.CurStatus.Roadway);
+        Assert.True(car.CurStatus.Roadway.GetPoint(car.CurStatus.RoadwayMileage).Position.magnitude < 0.01f);
+        Assert.True(Game.UIPanelMgr.GetPanel(UIPlayerPanel.ID).IsShowing);
     }
 }

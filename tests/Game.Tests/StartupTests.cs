@@ -12,13 +12,16 @@ public class StartupTests
         Host.Fresh();
         Transform canvas = Program.BuildScene(false);
         var fills = new List<float>();
+        var labels = new List<string>();
         for (int i = 0; i < 10; i++)
         {
             Engine.Frame();
             Transform loading = canvas.Find("UILoadingPanel");
             if (loading.gameObject.activeSelf) fills.Add(loading.Find("LoadingCircle/IM_Progress").GetComponent<UnityEngine.UI.Image>().fillAmount);
+            if (loading.gameObject.activeSelf) labels.Add(loading.Find("LoadingCircle/TX_Progress").GetComponent<UnityEngine.UI.Text>().text);
         }
         Assert.Contains(0.5f, fills);
+        Assert.Contains("50%", labels);
         Assert.False(canvas.Find("UILoadingPanel").gameObject.activeSelf);
         Assert.Equal("1", Host.Text(canvas, "UIMainMenuPanel/Top/BT_Player/Level/TX_Value"));
         Assert.Equal("0", Host.Text(canvas, "UIMainMenuPanel/Top/BT_Player/Exp/TX_Value"));
