@@ -111,7 +111,10 @@ public class AreaManager
         _passPoints.Clear();
         foreach (List<GameObject> pool in _passPointPool.Values)
         {
-            for (int i = 0; i < pool.Count; i++) UnityEngine.Object.DestroyImmediate(pool[i]);
+            for (int i = 0; i < pool.Count; i++)
+            {
+                UnityEngine.Object.DestroyImmediate(pool[i]);
+            }
         }
         _passPointPool.Clear();
         for (int i = 0; i < UsingBlocks.Count; i++)
@@ -145,7 +148,10 @@ public class AreaManager
         for (int i = 0; i < _passCfgList.Count; i++)
         {
             PassCfgInfo cfg = _passCfgList[i];
-            if (cfg.Type == PassCfgInfo.PointType.NullPoint) continue;
+            if (cfg.Type == PassCfgInfo.PointType.NullPoint)
+            {
+                continue;
+            }
             InfiniteRoadway onRoadway = roadway;
             float mileage = startPosZ + cfg.Mileage;
             while (onRoadway != null && mileage > onRoadway.TotalMileage && onRoadway.NextRoadway != null)
@@ -154,7 +160,10 @@ public class AreaManager
                 onRoadway = onRoadway.NextRoadway;
             }
             GameObject go = TakePassPoint(cfg.Type);
-            if (go == null) continue;
+            if (go == null)
+            {
+                continue;
+            }
             LanePoint point = onRoadway.GetPoint(mileage);
             go.transform.SetParent(onRoadway.transform, true);
             go.transform.position = point.Position;
@@ -228,7 +237,10 @@ public class AreaManager
     /// </summary>
     public void UpdateSceneSetting(BlockObject prevBlockObj, BlockObject nextBlockObj)
     {
-        if (nextBlockObj == null || nextBlockObj.SceneSetting == null) return;
+        if (nextBlockObj == null || nextBlockObj.SceneSetting == null)
+        {
+            return;
+        }
         string prevName = prevBlockObj != null && prevBlockObj.SceneSetting != null ? prevBlockObj.SceneSetting.Name : null;
         if (prevName != nextBlockObj.SceneSetting.Name && SceneSettingUpdateEvent != null)
         {
@@ -251,7 +263,10 @@ public class AreaManager
             TotalMileage -= left.Roadway.TotalMileage;
             AppendBlock(left);
             Debug.Log(string.Format("[AreaManager] OnOutOfRoadway: {0} moved to the front", left.name));
-            if (BlockChangedEvent != null) BlockChangedEvent(left);
+            if (BlockChangedEvent != null)
+            {
+                BlockChangedEvent(left);
+            }
             UpdateSceneSetting(left, UsingBlocks[0]);
         }
         if (OutOfRoadwayEvent != null)
@@ -317,7 +332,10 @@ public class AreaManager
             return pooled;
         }
         UnityEngine.Object asset = Resources.Load("Scene/PassPoint/" + type);
-        if (asset == null) return null;
+        if (asset == null)
+        {
+            return null;
+        }
         GameObject go = (GameObject)UnityEngine.Object.Instantiate(asset);
         go.name = type.ToString();
         Utility.SetLayer(go, MarkPointLayer);

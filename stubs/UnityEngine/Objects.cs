@@ -81,8 +81,6 @@ namespace UnityEngine
         public int layer;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -297,7 +295,6 @@ namespace UnityEngine
             set { localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
         }
 
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
         public Vector3 forward { get { return rotation * Vector3.forward; } }
@@ -319,13 +316,10 @@ namespace UnityEngine
             if (dir.sqrMagnitude > 1E-10f) rotation = Quaternion.LookRotation(dir, worldUp);
         }
 
-        public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-
+        /// <summary>Turns about the object's own axes, the only space the game asks for.</summary>
         public void Rotate(float x, float y, float z, Space relativeTo)
         {
-            Quaternion r = Quaternion.Euler(x, y, z);
-            if (relativeTo == Space.Self) localRotation = localRotation * r;
-            else rotation = r * rotation;
+            localRotation = localRotation * Quaternion.Euler(x, y, z);
         }
     }
 

@@ -21,7 +21,7 @@ namespace UnityEngine
         internal static void Reset() { frameCount = 0; }
     }
 
-    public enum KeyCode { None = 0, Space = 32, A = 97, D = 100, S = 115, W = 119 }
+    public enum KeyCode { A = 97, D = 100 }
 
     public static class Input
     {
@@ -130,7 +130,6 @@ namespace UnityEngine
     {
         public TextAsset(string text) { this.text = text; }
         public string text { get; private set; }
-        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
     }
 
     public class AudioClip : Object
@@ -290,7 +289,6 @@ namespace UnityEngine
     {
         public Collider collider;
         public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public float distance;
     }
 
     public class Collider : Component
@@ -348,7 +346,7 @@ namespace UnityEngine
                 if (!c.enabled || !c.gameObject.activeInHierarchy || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
                 Bounds b = c.bounds;
                 if (!swept.Intersects(b)) continue;
-                hits.Add(new RaycastHit { collider = c, distance = Mathf.Max(0f, Vector3.Dot(b.center - (point1 + point2) * 0.5f, direction.normalized)) });
+                hits.Add(new RaycastHit { collider = c });
             }
             return hits.ToArray();
         }

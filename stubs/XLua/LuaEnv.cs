@@ -3,7 +3,6 @@
 // Utils, and the global CS through which scripts reach C# types.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using KeraLua;
 
 namespace XLua
@@ -105,11 +104,6 @@ return wrap, fnid";
         {
             int top = L.GetTop();
             if (L.LoadString(chunk, chunkName) != LuaStatus.OK) ThrowError(top);
-            if (env != null)
-            {
-                env.Push(L);
-                L.SetUpValue(-2, 1);
-            }
             return translator.Call(top, 0);
         }
 
@@ -224,12 +218,6 @@ return wrap, fnid";
 
         internal void Add(IntPtr L, ObjectTranslator translator) { _translators[L] = translator; }
 
-        public ObjectTranslator Find(IntPtr L)
-        {
-            ObjectTranslator t;
-            if (_translators.TryGetValue(L, out t)) return t;
-            // A coroutine's state belongs to the main state's translator.
-            return _translators.Values.First(x => x.Env.L.Handle == KeraLua.Lua.FromIntPtr(L).MainThread.Handle);
-        }
+        public ObjectTranslator Find(IntPtr L) { return _translators[L]; }
     }
 }

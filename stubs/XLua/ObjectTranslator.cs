@@ -68,13 +68,14 @@ namespace XLua
             lua.Call(1, 1);
         }
 
-        /// <summary>Calls the function below the arguments above top + 1 and returns its results.</summary>
-        internal object[] Call(int top, int nargs)
+        /// <summary>Calls the function below the arguments above top + 1 and returns its results,
+        /// the first one as firstType.</summary>
+        internal object[] Call(int top, int nargs, Type firstType = null)
         {
             var L = Env.L;
             if (L.PCall(nargs, -1, 0) != LuaStatus.OK) Env.ThrowError(top);
             var results = new List<object>();
-            for (int i = top + 1; i <= L.GetTop(); i++) results.Add(GetObject(L.Handle, i, typeof(object)));
+            for (int i = top + 1; i <= L.GetTop(); i++) results.Add(GetObject(L.Handle, i, i == top + 1 && firstType != null ? firstType : typeof(object)));
             L.SetTop(top);
             return results.ToArray();
         }
@@ -223,18 +224,18 @@ namespace XLua
 
             public object Invoke(Type returnType, object[] args)
             {
-                object[] results = Call(args);
+                object[] results = Call(args, returnType == typeof(void) ? null : returnType);
                 if (returnType == typeof(void)) return null;
                 return results.Length > 0 ? results[0] : (returnType.IsValueType ? Activator.CreateInstance(returnType) : null);
             }
 
-            public object[] Call(object[] args)
+            public object[] Call(object[] args, Type firstType = null)
             {
                 var L = _translator.Env.L;
                 int top = L.GetTop();
                 L.RawGetInteger(LuaRegistry.Index, _ref);
                 foreach (var a in args) _translator.PushAny(L.Handle, a);
-                return _translator.Call(top, args.Length);
+                return _translator.Call(top, args.Length, firstType);
             }
         }
 
@@ -251,12 +252,6 @@ namespace XLua
             lua.NewTable();
             PushCSFunction(L, ptr => ReflectIndex(ptr, type));
             lua.SetField(-2, "__index");
-            PushCSFunction(L, ptr => ReflectNewIndex(ptr, type));
-            lua.SetField(-2, "__newindex");
-            PushCSFunction(L, ptr => { S(ptr).PushString(FastGetCSObj(ptr, 1)?.ToString() ?? "null"); return 1; });
-            lua.SetField(-2, "__tostring");
-            PushCSFunction(L, ptr => { S(ptr).PushBoolean(Equals(FastGetCSObj(ptr, 1), FastGetCSObj(ptr, 2))); return 1; });
-            lua.SetField(-2, "__eq");
             meta = lua.Ref(LuaRegistry.Index);
             _typeMetas[type] = meta;
             return meta;
@@ -293,10 +288,6 @@ namespace XLua
                 lua.NewTable();
                 PushCSFunction(L, ptr => ReflectStaticIndex(ptr, type));
                 lua.SetField(-2, "__index");
-                PushCSFunction(L, ptr => ReflectStaticNewIndex(ptr, type));
-                lua.SetField(-2, "__newindex");
-                PushCSFunction(L, ptr => ReflectCreate(ptr, type));
-                lua.SetField(-2, "__call");
                 lua.SetMetaTable(-2);
                 table = lua.Ref(LuaRegistry.Index);
                 _classTables[type] = table;
@@ -356,8 +347,6 @@ namespace XLua
 
         int ReflectIndex(IntPtr L, Type type) { return Index(L, type, FastGetCSObj(L, 1), InstanceFlags); }
         int ReflectStaticIndex(IntPtr L, Type type) { return Index(L, type, null, StaticFlags); }
-        int ReflectNewIndex(IntPtr L, Type type) { return NewIndex(L, type, FastGetCSObj(L, 1), InstanceFlags); }
-        int ReflectStaticNewIndex(IntPtr L, Type type) { return NewIndex(L, type, null, StaticFlags); }
 
         int Index(IntPtr L, Type type, object target, BindingFlags flags)
         {
@@ -373,20 +362,8 @@ namespace XLua
                 PushCSFunction(L, ptr => InvokeMethod(ptr, methods, isStatic));
                 return 1;
             }
-            var nested = type.GetNestedType(name, BindingFlags.Public);
-            if (nested != null) { PushClassTable(L, nested); return 1; }
             S(L).PushNil();
             return 1;
-        }
-
-        int NewIndex(IntPtr L, Type type, object target, BindingFlags flags)
-        {
-            string name = S(L).ToString(2, false);
-            var field = type.GetField(name, flags);
-            if (field != null) { field.SetValue(target, GetObject(L, 3, field.FieldType)); return 0; }
-            var prop = type.GetProperty(name, flags);
-            if (prop != null) { prop.SetValue(target, GetObject(L, 3, prop.PropertyType)); return 0; }
-            return LuaDLL.Lua.luaL_error(L, "no member " + name + " on " + type.Name);
         }
 
         /// <summary>Calls the overload whose parameter count fits; an instance method takes its
@@ -430,18 +407,6 @@ namespace XLua
                 }
             }
             return true;
-        }
-
-        int ReflectCreate(IntPtr L, Type type)
-        {
-            var lua = S(L);
-            int argc = lua.GetTop() - 1;
-            var ctor = type.GetConstructors().FirstOrDefault(c => c.GetParameters().Length == argc);
-            if (ctor == null && !(type.IsValueType && argc == 0)) return LuaDLL.Lua.luaL_error(L, "invalid arguments to " + type.Name + " constructor!");
-            object o = ctor == null ? Activator.CreateInstance(type)
-                : ctor.Invoke(ctor.GetParameters().Select((p, i) => GetObject(L, i + 2, p.ParameterType)).ToArray());
-            PushAny(L, o);
-            return 1;
         }
 
         #endregion
