@@ -75,7 +75,7 @@ namespace XLua
             var L = Env.L;
             if (L.PCall(nargs, -1, 0) != LuaStatus.OK) Env.ThrowError(top);
             var results = new List<object>();
-            for (int i = top + 1; i <= L.GetTop(); i++) results.Add(GetObject(L.Handle, i, i == top + 1 && firstType != null ? firstType : typeof(object)));
+            for (int i = top + 1; i <= L.GetTop(); i++) results.Add(GetObject(L.Handle, i, (i == top + 1 ? firstType : null) ?? typeof(object)));
             L.SetTop(top);
             return results.ToArray();
         }
@@ -224,8 +224,8 @@ namespace XLua
 
             public object Invoke(Type returnType, object[] args)
             {
-                object[] results = Call(args, returnType == typeof(void) ? null : returnType);
-                if (returnType == typeof(void)) return null;
+                if (returnType == typeof(void)) { Call(args); return null; }
+                object[] results = Call(args, returnType);
                 return results.Length > 0 ? results[0] : (returnType.IsValueType ? Activator.CreateInstance(returnType) : null);
             }
 
