@@ -106,7 +106,5 @@ public class CarEffectManager : MonoBehaviour
     private void Update()
     {
         _taskMgr.Update();
-        // An effect's own Start stops it, so the flags are applied again each frame.
-        if (_car != null) Apply();
     }
 }

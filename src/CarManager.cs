@@ -23,7 +23,7 @@ public class CarManager
     public static int CarLayer = LayerMask.NameToLayer("Car");
     private static int _vehicleID = 1000;
 
-    private List<int> _createdCarIDs;
+    private List<int> _createdCarIDs = new List<int>();
     private Dictionary<int, Car> _createdCars;
     private int _selfHashCode;
     private int _hitHashCode;
@@ -44,10 +44,6 @@ public class CarManager
         _hitHashCode = 0;
     }
 
-    /// <summary>
-    /// Needs a car to have been created first, since _createdCarIDs is only assigned in CreateCar,
-    /// CreateCarAsync and DestroyCar.
-    /// </summary>
     public void OnIdle()
     {
         // Walks the ID snapshot rather than the dictionary, so a car removed during the loop does

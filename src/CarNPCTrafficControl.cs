@@ -143,9 +143,15 @@ public class CarNPCTrafficControl : CarControl
                         }
                         
 
-                        // Set even if the recheck failed, so a blocked change ends at the next
-                        // check and goes back to cooldown.
+                        // Set even if the recheck failed; a blocked change then drops its signal
+                        // and clears the cooldown the recheck set, so it ends at the next check and
+                        // goes back to cooldown.
                         _startChangeLane = true;
+                        if (!_car.LaneChanging)
+                        {
+                            _car.StopTurnLane();
+                            _changeLaneDeltaTime = 0.0f;
+                        }
                     }
                 }
                 else

@@ -883,9 +883,9 @@ public class DynamicObject : MonoBehaviour
             //如果预侦测在上一公路上
             else if (dynamicObj.CurStatus.Roadway == CurStatus.Roadway.LastRoadway)
             {
-                // For example, if this piece is 100 long and the other is at 90 on the previous
-                // piece while this one is at 5, the result is -(100 - 90 + 5) = -15.
-                dis = -(CurStatus.Roadway.TotalMileage - dynamicObj.CurStatus.RoadwayMileage + CurStatus.RoadwayMileage);
+                // For example, if the previous piece is 100 long and the other is at 90 on it while
+                // this one is at 5, the result is -(100 - 90 + 5) = -15.
+                dis = -(dynamicObj.CurStatus.Roadway.TotalMileage - dynamicObj.CurStatus.RoadwayMileage + CurStatus.RoadwayMileage);
             }
         }
         return dis;

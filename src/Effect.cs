@@ -64,7 +64,7 @@ public class Effect : MonoBehaviour
     }
 
     #region logic
-    private void Start()
+    private void Awake()
     {
         _gameObject = gameObject;
         _fxDetail = new FxDetail(transform);
@@ -151,7 +151,7 @@ public class Effect : MonoBehaviour
         private void EnumAllAnimator(Transform tf)
         {
             // Both searches take the root first, then each child depth-first, and collect every
-            // component found on the whole hierarchy as it exists when Start runs.
+            // component found on the whole hierarchy as it exists when Awake runs.
             Animator animator = tf.GetComponent<Animator>();
             if (animator != null)
             {

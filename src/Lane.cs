@@ -153,6 +153,7 @@ public class Lane : MonoBehaviour
 		{
 			np.Position = Points[segmentIndex].Transform.position;
 			np.Direction = Points[segmentIndex].Transform.forward;
+			np.Rotation = Points[segmentIndex].Transform.rotation;
 			return np;
 		}
 
@@ -334,6 +335,8 @@ public class Lane : MonoBehaviour
 
 		_checkTransformChildrenChanged = false;
 
+		// Carries over any link into a following lane to the point that becomes the end.
+		Points[Points.Length - 2].NextPt = Points[Points.Length - 1].NextPt;
 		// Relies on children being named in order so the highest index is the last point.
 		DestroyImmediate(_transform.Find("Point_" + (_transform.childCount - 1)).gameObject);
 
@@ -365,7 +368,8 @@ public class Lane : MonoBehaviour
 
 		Transform transform2D = Utility.CreateGameObject(_transform, "Point_0").transform;
 		transform2D.position = pointPt.transform.position + ((pointPt.transform.position - nextPt.transform.position).normalized * dist);
-		transform2D.gameObject.AddComponent<Point>();
+		// Carries over any link from a preceding lane before the new point becomes the start.
+		transform2D.gameObject.AddComponent<Point>().LastPt = pointPt.LastPt;
 
 		// Find works by name, so sibling order is reset to match the new names before UpdatePoint
 		// reads them.
@@ -389,9 +393,16 @@ public class Lane : MonoBehaviour
 			_transform = transform;
 		}
 
+		// Keeps at least two points, as DeleteForwardPoint does.
+		if (_transform.childCount <= 2)
+		{
+			return;
+		}
+
 		_checkTransformChildrenChanged = false;
 
-		// Does not check the point count, unlike DeleteForwardPoint.
+		// Carries over any link from a preceding lane to the point that becomes the start.
+		Points[1].LastPt = Points[0].LastPt;
 		DestroyImmediate(_transform.Find("Point_0").gameObject);
 
 		for (int i = 0; i < _transform.childCount; i++)

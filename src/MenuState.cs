@@ -95,7 +95,8 @@ public class MenuState : State
         _taskMgr.Start();
 
         // CarArchiveObjList keeps the order of CarCfg.GetAssetIDs, so CarIndex is a position in
-        // that order; unowned cars get only an AssetID.
+        // that order; unowned cars get only an AssetID. It is built anew on every Enter.
+        CarArchiveObjList.Clear();
         var assetIDs = CarCfg.GetAssetIDs();
         for (int i = 0; i < assetIDs.Count; i++)
         {
@@ -181,8 +182,7 @@ public class MenuState : State
             }
         }
 
-        // The loop stops at childCount - 1, so the last child of DP_Car is left active.
-        for (int i = 0; i < TfDpCar.childCount - 1; i++)
+        for (int i = 0; i < TfDpCar.childCount; i++)
         {
             TfDpCar.GetChild(i).gameObject.SetActive(false);
         }

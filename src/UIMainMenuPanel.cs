@@ -143,10 +143,9 @@ public class UIMainMenuPanel : UIPanel
             // Correct last paint color index if not exists
             if (this.carData.Archive.PaintColorHads[this.carData.Archive.PaintColorIndex] == 0)
             {
-                // The search starts at 1, so index 0 is never the fallback. If no other color is
-                // flagged 1, the index stays as it is. For example, flags [1,0,1] with index 1
-                // give index 2.
-                for (int i = 1; i < this.carData.Archive.PaintColorHads.Count; ++i)
+                // The first owned color is taken. If no color is flagged 1, the index stays as it
+                // is. For example, flags [0,0,1] with index 1 give index 2.
+                for (int i = 0; i < this.carData.Archive.PaintColorHads.Count; ++i)
                 {
                     if (this.carData.Archive.PaintColorHads[i] == 1)
                     {

@@ -76,7 +76,7 @@ public class UIPanelManager
         List<int> keys = new List<int>(_panels.Keys);
         for (int i = 0; i < keys.Count; ++i)
         {
-            if(_panels[keys[i]].IsShowing)_panels[keys[i]].Hide();
+            if(_panels.ContainsKey(keys[i]) && _panels[keys[i]].IsShowing)_panels[keys[i]].Hide();
         }
     }
 
@@ -86,7 +86,7 @@ public class UIPanelManager
         List<int> keys = new List<int>(_panels.Keys);
         for (int i = 0; i < keys.Count; ++i)
         {
-            if(_panels[keys[i]].IsShowing)_panels[keys[i]].OnIdle();
+            if(_panels.ContainsKey(keys[i]) && _panels[keys[i]].IsShowing)_panels[keys[i]].OnIdle();
         }
     }
 }

@@ -44,7 +44,7 @@ public class UnityADS : ADS
         if (IsVideoAdReady)
         {
             var option = new ShowOptions { resultCallback = HandlePlayVideoResult };
-            Advertisement.Show(AdVideoID);
+            Advertisement.Show(AdVideoID, option);
         }
         else
         {

@@ -71,12 +71,12 @@ public class XluaScriptImpl : ScriptImpl
             Action luaOnGui;
             meta.Get("OnGUI", out luaOnGui);
 
-            Action luaLogic;
+            LuaFunction luaLogic;
             meta.Get(functionName, out luaLogic);
             // A name with no function behind it is skipped without an error.
             if (luaLogic != null)
             {
-                luaLogic();
+                luaLogic.Call(args);
             }
         }
     }

@@ -29,8 +29,6 @@ namespace UnityEngine.Advertisements
 
         public static bool IsReady(string placementId) { return isInitialized; }
 
-        public static void Show(string placementId) { Show(placementId, null); }
-
         public static void Show(string placementId, ShowOptions options)
         {
             Debug.Log("[Advertisement] show " + placementId);

@@ -44,6 +44,9 @@ public class ComponentTests
     public void LanePointsAreAddedDeletedAndRenumbered()
     {
         Lane lane = MakeLane();
+        Lane before = Object.Instantiate(lane.gameObject).GetComponent<Lane>(), after = Object.Instantiate(lane.gameObject).GetComponent<Lane>();
+        lane.LastLane = before;
+        lane.NextLane = after;
         lane.AddForwardPoint(5f);
         Assert.Equal("Point_3", lane.Points[3].name);
         Near(new Vector3(11, 0, 4), lane.Points[3].transform.position);
@@ -53,8 +56,11 @@ public class ComponentTests
         Near(new Vector3(0, 0, -2), lane.Points[0].transform.position);
         Assert.Equal("Point_1", lane.Points[1].name);
         Assert.Equal(17f, lane.TotalLength, 3);
+        Assert.Same(before, lane.LastLane);
         lane.DeleteForwardPoint();
+        Assert.Same(after, lane.NextLane);
         lane.DeleteBackwardPoint();
+        Assert.Same(before, lane.LastLane);
         Assert.Equal(3, lane.Points.Length);
         Near(Vector3.zero, lane.Points[0].transform.position);
         Assert.Equal(10f, lane.TotalLength, 3);
@@ -65,6 +71,8 @@ public class ComponentTests
         Assert.Same(copy.transform, lane.transform.GetChild(1));
         Assert.Equal("Point_1", copy.name);
         Assert.Equal("Point_3", lane.transform.GetChild(3).name);
+        for (int i = 0; i < 3; i++) lane.DeleteBackwardPoint();
+        Assert.Equal(2, lane.Points.Length);
     }
 
     [Fact]
@@ -75,7 +83,10 @@ public class ComponentTests
         var animator = Utility.CreateGameObject(go.transform, "Anim").AddComponent<Animator>();
         var particles = Utility.CreateGameObject(go.transform, "Particles").AddComponent<ParticleSystem>();
         var effect = go.AddComponent<Effect>();
+        effect.Play();
         Host.Frames(1);
+        Assert.True(effect.IsPlaying && particles.isPlaying);
+        effect.Stop();
         particles.Play();
         particles.time = 1f;
         animator.SetBool("On", true);

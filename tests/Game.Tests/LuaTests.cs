@@ -18,14 +18,14 @@ public class LuaTests
     [Fact]
     public void BackendRunsFilesOnceAndReachesFunctionsAndTables()
     {
-        var lua = Backend("count = (count or 0) + 1\nfunction Twice(x) return x * 2 end\nfunction Bump() count = count + 10 end\n" +
+        var lua = Backend("count = (count or 0) + 1\nfunction Twice(x) return x * 2 end\nfunction Bump(n) count = count + n end\n" +
                           "function Add(a, b) return a + b end\n" +
                           "T = { n = 1 }\nfunction T.add(a, b) T.n = T.n + a + b end");
         lua.DoFile("LuaTest.lua");
         Assert.Equal(1L, lua.GetProperty("_G", "count"));
         Assert.Equal(8.0, lua.GetFunction<Func<double, double>>("Twice")(4));
         Assert.Equal(42, lua.GetFunction<Func<int, int, int>>("Add")(20, 22));
-        lua.CallFunction("Bump");
+        lua.CallFunction("Bump", 10);
         lua.CallFunction("NoSuchFunction");
         Assert.Equal(11L, lua.GetProperty("_G", "count"));
         lua.CallTableFunction("T", "add", 2, 3);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
@@ -119,6 +120,51 @@ public class PlayTests
         Assert.Equal(1f, behind.CurInput.Back);
         Assert.True(ahead.CurStatus.Speed <= NPCManager.Instance.SpawnSetting.NpcTrafficSpeedMax);
         Assert.True(behind.CurStatus.Speed < ahead.CurStatus.Speed);
+
+        // Distance back to a car on the previous piece, when that piece is 50 m longer.
+        InfiniteRoadway first = car.CurStatus.Roadway, second = first.NextRoadway;
+        first.Lane.AddForwardPoint(50f);
+        car.CurStatus.Roadway = second;
+        car.CurStatus.RoadwayMileage = 5f;
+        behind.CurStatus.Roadway = first;
+        behind.CurStatus.RoadwayMileage = first.TotalMileage - 10f;
+        Assert.Equal(-15f, car.RequestDistance(behind), 3);
+    }
+
+    [Fact]
+    public void TrafficDropsALaneChangeThatIsBlockedWhileItSignals()
+    {
+        Car player = StartPlay();
+        WaitForTraffic(3);
+        List<Car> traffic = Traffic().OrderByDescending(c => player.RequestDistance(c)).ToList();
+        Car car = traffic[0];
+        var control = (CarNPCTrafficControl)((CarControl[])typeof(Car).GetField("_controls", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(car))[(int)CarSetting.CarControlType.NPCTraffic];
+        control.ChangeLaneProb = 1f;
+        control.ChangeLaneCD = 0.1f;
+        control.Reset();
+        CarSetting.CarEffect lights = car.Setting.Effect;
+        for (int i = 0; i < 300 && !lights.IsTurnLightLeftPlay && !lights.IsTurnLightRightPlay; i++) Host.Frames(1);
+        Assert.True(lights.IsTurnLightLeftPlay || lights.IsTurnLightRightPlay);
+
+        // Both neighbouring lanes are taken, by cars driving alongside, before the signal's delay ends.
+        control.ChangeLaneCD = 15f;
+        int lane = car.CurStatus.RoadwayLaneIndex;
+        car.CurStatus.Speed = NPCManager.Instance.SpawnSetting.NpcTrafficSpeedMax;
+        for (int i = 1; i < 3; i++)
+        {
+            int side = lane + (i == 1 ? 1 : -1);
+            if (side < 0 || side > 3) continue;
+            Car other = traffic[i];
+            other.CurStatus.Roadway = car.CurStatus.Roadway;
+            other.CurStatus.RoadwayMileage = car.CurStatus.RoadwayMileage;
+            other.CurStatus.Speed = car.CurStatus.Speed;
+            other.CurStatus.RoadwayHorizontal = InfiniteRoadway.LaneHorizontals[side];
+        }
+        Host.Frames(60);
+        Assert.False(car.LaneChanging);
+        Assert.Equal(0f, car.CurInput.Steer);
+        Assert.False(lights.IsTurnLightLeftPlay || lights.IsTurnLightRightPlay);
+        Assert.Equal(lane, car.CurStatus.RoadwayLaneIndex);
     }
 
     [Fact]

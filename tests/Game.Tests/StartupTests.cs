@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using Base;
 using UnityEngine;
 using UnityEngine.Advertisements;
@@ -37,6 +38,34 @@ public class StartupTests
         Assert.Equal(0f, paint.g);
         Assert.True(menu.CpCar.Setting.Effect.IsFxFrontLightPlay);
         Assert.True(menu.CpCar.EffectMgr.GetComponentsInChildren<Effect>().Length > 0);
+    }
+
+    [Fact]
+    public void TheGarageShowsOneCarAtATimeAndOnlyWhileInTheMenu()
+    {
+        Host.Fresh();
+        Transform canvas = Program.BuildScene(false);
+        Host.Frames(2);
+        CarManager.Instance.ClearAllCars();
+        Host.Frames(8);
+        var menu = (MenuState)Game.App.GetState(MenuState.ID);
+        CarArchive first;
+        Host.Data<PlayerData>(PlayerData.ID).GetCarArchive(1, out first);
+        menu.SwitchCarModel(new CarArchive { AssetID = 2 }, null);
+        Host.Frames(5);
+        menu.SwitchCarModel(first, null);
+        int shown = 0;
+        for (int i = 0; i < menu.TfDpCar.childCount; i++) shown += menu.TfDpCar.GetChild(i).gameObject.activeSelf ? 1 : 0;
+        Assert.Equal(1, shown);
+        Assert.True(menu.CpCar.gameObject.activeSelf);
+
+        Host.Click(canvas, "UIMainMenuPanel/Bottom/BT_Start");
+        Assert.Null(GameObject.Find("Garage"));
+        Game.App.ChangeState(MenuState.ID);
+        Host.Frames(10);
+        Assert.NotNull(GameObject.Find("Garage"));
+        var entries = (System.Collections.IList)typeof(MenuState).GetField("CarArchiveObjList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menu);
+        Assert.Equal(CarCfg.GetAssetIDs().Count, entries.Count);
     }
 
     [Fact]
