@@ -147,9 +147,9 @@ public class App : StateMachine
 			CarArchive firstCarArchive = new CarArchive();
 			firstCarArchive.AssetID = allIds[0];
 			// The first paint colour is owned and the rest are not, so PaintColorHads ends up with
-			// one entry per colour in config slot 8; with 4 colours it is 1,0,0,0.
+			// one entry per colour in the PaintColor slot; with 4 colours it is 1,0,0,0.
 			firstCarArchive.PaintColorHads.Add(1);
-			var COLOR_LIST = (List<Color>)firstCarCfg[8];
+			var COLOR_LIST = (List<Color>)firstCarCfg[(int)CarCfg.Key.PaintColor];
 			for(int i = 1; i < COLOR_LIST.Count; i++)
 			{
 				firstCarArchive.PaintColorHads.Add(0);

@@ -279,8 +279,8 @@ public class CarNPCTrafficControl : CarControl
 
         // check if can change lane
         CastRegion left;
-        // Checks a region 3.5 units to the left.
-        _car.CalcRegionX(-3.5f, out left, 10.0f);
+        // Checks a region one lane width to the left.
+        _car.CalcRegionX(-InfiniteRoadway.LaneWidth, out left, 10.0f);
         List<RaycastHit> raycastHitsLeft = _car.DetectRegion(left, PhysicsCastLayerNames);
 
         if (raycastHitsLeft.Count > 0)
@@ -305,7 +305,7 @@ public class CarNPCTrafficControl : CarControl
     private bool CheckTurnRight()
     {
         CastRegion region;
-        _car.CalcRegionX(3.5f, out region, 10.0f);
+        _car.CalcRegionX(InfiniteRoadway.LaneWidth, out region, 10.0f);
         List<RaycastHit> raycastHits = _car.DetectRegion(region, PhysicsCastLayerNames);
 
         if (raycastHits.Count > 0)

@@ -120,7 +120,7 @@ public class MenuState : State
             {
                 carArchiveObj.AssetID = assetID;
             }
-            carArchiveObj.AssetName = @"Car/" + cfg[1];
+            carArchiveObj.AssetName = @"Car/" + cfg[(int)CarCfg.Key.AssetName];
             CarArchiveObjList.Add(carArchiveObj);
             if (curCarArchive != null)
             {
@@ -208,7 +208,7 @@ public class MenuState : State
             CreateCarTask task = new CreateCarTask();
             task.CarCreatedEvent = MenuState_OnCarCreated;
             var cfg = CarCfg.GetCfg(carArchive.AssetID);
-            task.Setting = CarCfg.GetNPCCarSetting((string)cfg[1]);
+            task.Setting = CarCfg.GetNPCCarSetting((string)cfg[(int)CarCfg.Key.AssetName]);
             _taskMgr.AddTask(task);
         }
     }
@@ -286,7 +286,7 @@ public class MenuState : State
                 break;
             }
         }
-        if (assetId != (int)cfg[0])
+        if (assetId != (int)cfg[(int)CarCfg.Key.AssetID])
         {
             cpCar.ThisTransform.gameObject.SetActive(false);
         }

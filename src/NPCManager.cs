@@ -447,7 +447,7 @@ public class NPCManager
                         _createdCars[i].CurStatus.RoadwayLaneIndex == 1)
                     {
                         float distance = _playerCar.RequestDistance(_createdCars[i]);
-                        if (distance > 50.0f || distance == 10000.0f)
+                        if (distance > 50.0f || distance == DynamicObject.UselessDistance)
                         {
                             Car car = _createdCars[i];
                             RemoveCar(car);
@@ -480,7 +480,7 @@ public class NPCManager
                 for (int i = count2 - 1; i >= 0; i--)
                 {
                     float distance = _playerCar.RequestDistance(_reverseCreatedCars[i]);
-                    if (distance > 50.0f || distance == 10000.0f)
+                    if (distance > 50.0f || distance == DynamicObject.UselessDistance)
                     {
                         Car car = _reverseCreatedCars[i];
                         RemoveCar(car);

@@ -47,7 +47,7 @@ public partial class PlayerData : Data
         if (Archive == null)
             return canPay;
 
-        if (currencyType == 0)
+        if (currencyType == (int)PlayerArchive.CurrencyType.Copper)
         {
           if(Archive.CurrencyCopper< currencyCount)
             {
@@ -55,7 +55,7 @@ public partial class PlayerData : Data
                 needCount = currencyCount - Archive.CurrencyCopper;
             }
         }
-        else if (currencyType == 1)
+        else if (currencyType == (int)PlayerArchive.CurrencyType.Silver)
         {
             if (Archive.CurrencySilver < currencyCount)
             {
@@ -63,7 +63,7 @@ public partial class PlayerData : Data
                 needCount = currencyCount - Archive.CurrencySilver;
             }
         }
-        else if (currencyType == 2)
+        else if (currencyType == (int)PlayerArchive.CurrencyType.Gold)
         {
             if (Archive.CurrencyGold < currencyCount)
             {
@@ -84,11 +84,11 @@ public partial class PlayerData : Data
         if (Archive == null)
             return;
 
-        if (currencyType == 0)
+        if (currencyType == (int)PlayerArchive.CurrencyType.Copper)
             Archive.CurrencyCopper += currencyCount;
-        else if (currencyType == 1)
+        else if (currencyType == (int)PlayerArchive.CurrencyType.Silver)
             Archive.CurrencySilver += currencyCount;
-        else if (currencyType == 2)
+        else if (currencyType == (int)PlayerArchive.CurrencyType.Gold)
             Archive.CurrencyGold += currencyCount;
         Notify();
         App.SaveArchive(SaveKey, Archive);

@@ -67,28 +67,28 @@ public static class StoreCfg
         if (index >= 0)
         {
             int storeID = -1;
-            int.TryParse(_content[index][(int)StoreCfg.Key.StoreID], out storeID);
-            storeInfo[0] = storeID;
+            int.TryParse(_content[index][(int)Key.StoreID], out storeID);
+            storeInfo[(int)Key.StoreID] = storeID;
             int storeType = 0;
-            int.TryParse(_content[index][(int)StoreCfg.Key.Store_Type], out storeType);
-            storeInfo[1] = storeType;
-            storeInfo[2] = _content[index][(int)Key.Store_Title];
+            int.TryParse(_content[index][(int)Key.Store_Type], out storeType);
+            storeInfo[(int)Key.Store_Type] = storeType;
+            storeInfo[(int)Key.Store_Title] = _content[index][(int)Key.Store_Title];
             int storeCount = 0;
             int.TryParse(_content[index][(int)Key.Store_Count], out storeCount);
-            storeInfo[3] = storeCount;
-            storeInfo[4] = _content[index][(int)Key.SKU_ID];
+            storeInfo[(int)Key.Store_Count] = storeCount;
+            storeInfo[(int)Key.SKU_ID] = _content[index][(int)Key.SKU_ID];
             int skuType = (int)StoreComponent.ProductType.Consumable;
             int.TryParse(_content[index][(int)Key.SKU_Type], out skuType);
-            storeInfo[5] = skuType;
+            storeInfo[(int)Key.SKU_Type] = skuType;
             int currencyType = 0;
             int.TryParse(_content[index][(int)Key.CurrencyType], out currencyType);
-            storeInfo[6] = currencyType;
+            storeInfo[(int)Key.CurrencyType] = currencyType;
             float currencyCount = 0.0f;
             float.TryParse(_content[index][(int)Key.CurrencyCount], out currencyCount);
-            storeInfo[7] = currencyCount;
+            storeInfo[(int)Key.CurrencyCount] = currencyCount;
             int sale = 0;
             int.TryParse(_content[index][(int)Key.Sale], out sale);
-            storeInfo[8] = sale;
+            storeInfo[(int)Key.Sale] = sale;
         }
 
         return storeInfo;

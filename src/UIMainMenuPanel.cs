@@ -155,8 +155,8 @@ public class UIMainMenuPanel : UIPanel
                 }
             }
 
-            // Config slot 8 is read as the paint color list and indexed like PaintColorHads.
-            List<Color> colors = cfg[8] as List<Color>;
+            // The PaintColor slot is read as the paint color list and indexed like PaintColorHads.
+            List<Color> colors = cfg[(int)CarCfg.Key.PaintColor] as List<Color>;
             var currentColor = colors[this.carData.Archive.PaintColorIndex];
 
             this.menuState.CpCar.ChangeColor(currentColor);

@@ -48,7 +48,7 @@ public class UnityADS : ADS
         }
         else
         {
-            Debug.Log("{UnityADS}\tAds not ready for default zone");
+            Debug.Log(LogPrefix + "Ads not ready for default zone");
         }
     }
 
