@@ -72,7 +72,7 @@ public class AreaManager
         while (sources.Count > 0 && UsingBlocks.Count < UsingBlockCountMax)
         {
             BlockObject source = sources[UsingBlocks.Count % sources.Count];
-            BlockObject block = ((GameObject)UnityEngine.Object.Instantiate(source.gameObject)).GetComponent<BlockObject>();
+            BlockObject block = UnityEngine.Object.Instantiate(source.gameObject).GetComponent<BlockObject>();
             block.name = source.name + "_" + UsingBlocks.Count;
             block.transform.SetParent(AreaRoot, false);
             AppendBlock(block);

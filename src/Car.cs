@@ -295,7 +295,7 @@ public class Car : DynamicObject
     {
         // The brake light is toggled only when braking actually changes, and input below 0.01
         // counts as released.
-        bool isBrake = CurInput.Back > 0.01f ? true : false;
+        bool isBrake = CurInput.Back > 0.01f;
         if (isBrake != _braking)
         {
             _braking = isBrake;
@@ -391,7 +391,7 @@ public class Car : DynamicObject
         var tempIndex = Setting.AssetName.LastIndexOf('/');
         // Only the last path segment is used, so a car model that is already a child under that
         // name is reused instead of loaded again.
-        var tempName = tempIndex == -1 ? Setting.AssetName : Setting.AssetName.Substring(Setting.AssetName.LastIndexOf('/') + 1);
+        var tempName = tempIndex == -1 ? Setting.AssetName : Setting.AssetName.Substring(tempIndex + 1);
         TfCar = ThisTransform.Find(tempName);
         if (TfCar != null)
         {
@@ -475,12 +475,6 @@ public class Car : DynamicObject
                 return;
             }
         }
-        var tfWheelMeshR = TfChassis.Find("wheel/wheel_l1");
-        if (tfWheelMeshR == null)
-        {
-            tfWheelMeshR = tfWheelMeshL;
-        }
-
         var meshRenderer = tfWheelMeshL.GetComponent<MeshRenderer>();
         if (meshRenderer != null)
         {
@@ -499,7 +493,7 @@ public class Car : DynamicObject
         var tfrd1 = TfWheel1.Find("WheelMesh");
         if (tfrd1 == null)
         {
-            tfrd1 = (Instantiate(TfWheel1.gameObject) as GameObject).transform;
+            tfrd1 = Instantiate(TfWheel1.gameObject).transform;
             tfrd1.parent = TfWheel1;
             tfrd1.name = "WheelMesh";
             tfrd1.localPosition = Vector3.zero;
@@ -522,7 +516,7 @@ public class Car : DynamicObject
         var tfrd2 = TfWheel2.Find("WheelMesh");
         if (tfrd2 == null)
         {
-            tfrd2 = (Instantiate(TfWheel2.gameObject) as GameObject).transform;
+            tfrd2 = Instantiate(TfWheel2.gameObject).transform;
             tfrd2.parent = TfWheel2;
             tfrd2.name = "WheelMesh";
             tfrd2.localPosition = Vector3.zero;
@@ -532,7 +526,7 @@ public class Car : DynamicObject
         check = tfrd2.Find(tfWheelMeshL.name);
         if (check == null)
         {
-            GameObject go = (GameObject)GameObject.Instantiate(tfWheelMeshL.gameObject);
+            GameObject go = GameObject.Instantiate(tfWheelMeshL.gameObject);
             go.name = go.name.Replace("(Clone)" , string.Empty);
             go.transform.parent = tfrd2;
             go.transform.localPosition = Vector3.zero;
@@ -546,7 +540,7 @@ public class Car : DynamicObject
         var tfrd3 = TfWheel3.Find("WheelMesh");
         if (tfrd3 == null)
         {
-            tfrd3 = (Instantiate(TfWheel3.gameObject) as GameObject).transform;
+            tfrd3 = Instantiate(TfWheel3.gameObject).transform;
             tfrd3.parent = TfWheel3;
             tfrd3.name = "WheelMesh";
             tfrd3.localPosition = Vector3.zero;
@@ -556,7 +550,7 @@ public class Car : DynamicObject
         check = tfrd3.Find(tfWheelMeshL.name);
         if (check == null)
         {
-            GameObject go = (GameObject)GameObject.Instantiate(tfWheelMeshL.gameObject);
+            GameObject go = GameObject.Instantiate(tfWheelMeshL.gameObject);
             go.name = go.name.Replace("(Clone)" , string.Empty);
             go.transform.parent = tfrd3;
             go.transform.localPosition = Vector3.zero;
@@ -568,7 +562,7 @@ public class Car : DynamicObject
         var tfrd4 = TfWheel4.Find("WheelMesh");
         if (tfrd4 == null)
         {
-            tfrd4 = (Instantiate(TfWheel4.gameObject) as GameObject).transform;
+            tfrd4 = Instantiate(TfWheel4.gameObject).transform;
             tfrd4.parent = TfWheel4;
             tfrd4.name = "WheelMesh";
             tfrd4.localPosition = Vector3.zero;
@@ -578,7 +572,7 @@ public class Car : DynamicObject
         check = tfrd4.Find(tfWheelMeshL.name);
         if (check == null)
         {
-            GameObject go = (GameObject)GameObject.Instantiate(tfWheelMeshL.gameObject);
+            GameObject go = GameObject.Instantiate(tfWheelMeshL.gameObject);
             go.name = go.name.Replace("(Clone)" , string.Empty);
             go.transform.parent = tfrd4;
             go.transform.localPosition = Vector3.zero;

@@ -120,7 +120,7 @@ public class MenuState : State
             {
                 carArchiveObj.AssetID = assetID;
             }
-            carArchiveObj.AssetName = @"Car/" + cfg[(int)CarCfg.Key.AssetName];
+            carArchiveObj.AssetName = "Car/" + cfg[(int)CarCfg.Key.AssetName];
             CarArchiveObjList.Add(carArchiveObj);
             if (curCarArchive != null)
             {
@@ -228,15 +228,8 @@ public class MenuState : State
         if (ObjSceneGarage != null)
             ObjSceneGarage = GameObject.Find(bundleName);
 
-        int index2 = MenuSceneName.IndexOf("/");
-        string bundleName1 = MenuSceneName;
-        if (index2 != -1)
-        {
-            bundleName1 = MenuSceneName.Substring(index2 + 1);
-        }
-
         if (ObjSceneGarage == null)
-            ObjSceneGarage = GameObject.Find(bundleName1);
+            ObjSceneGarage = GameObject.Find(bundleName);
 
         if (ObjSceneGarage != null)
             ObjSceneGarage.SetActive(showGarage);
@@ -254,10 +247,10 @@ public class MenuState : State
         {
             bundleName = sceneAssetName.Substring(index + 1);
         }
-        TfDpCar = GameObject.Find(@bundleName+"/Pivot/RotX/RotY/Scene/DP_Car").transform;
+        TfDpCar = GameObject.Find(bundleName+"/Pivot/RotX/RotY/Scene/DP_Car").transform;
 
         CpSceneOrbit = GameObject.Find(bundleName).GetComponent<SceneOrbit>();
-		MenuCamera.Tf = GameObject.Find (@bundleName+"/MenuCamera").transform;
+		MenuCamera.Tf = GameObject.Find (bundleName+"/MenuCamera").transform;
         CheckObj(true);
     }
     /// <summary>

@@ -105,9 +105,8 @@ public class NPCManager
         if (null != templateSetting && null != trafficCarDataNames && null != aiCarDataNames)
         {
             _templateSetting = templateSetting;
-            string carPrefabPath = string.Empty;
             // Every data name gets this folder as a prefix, so callers pass bare names.
-            carPrefabPath = "Car/NPCCar/";
+            string carPrefabPath = "Car/NPCCar/";
             TrafficCarDataNames.Clear();
             for (int i = 0; i < trafficCarDataNames.Count; ++i)
             {

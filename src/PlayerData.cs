@@ -156,9 +156,6 @@ public partial class PlayerData : Data
     {
         if (Archive == null)
             return null;
-        int indesx = -1;
-        // This lookup's result is unused; GetCarArchive repeats the same search.
-        HasCar(Archive.CurrentCarAssetID, out indesx);
         CarArchive carArchive = null;
         GetCarArchive(Archive.CurrentCarAssetID,out carArchive);
         return carArchive;

@@ -23,8 +23,6 @@ public class UICurrencyWidget
     }
     public void Reflesh(int currencyType, int currencyCount)
     {
-        UIMainMenuPanel mainMenuPanel = Game.UIPanelMgr.GetPanel(UIMainMenuPanel.ID) as UIMainMenuPanel;
-
         // (Integer part)
         // appears when values are x >= 1000000
         float middlePart = Mathf.Floor(currencyCount / 1000000);

@@ -50,8 +50,7 @@ public class XluaScriptImpl : ScriptImpl
         LuaTable meta = _luaenv.NewTable();
         meta.Set("__index", _luaenv.Global);
         meta.SetMetaTable(meta);        
-        T func = meta.Get<T>(functionName);
-        return func;
+        return meta.Get<T>(functionName);
     }
 
     public override void CallFunction(string functionName, params object[] args)
@@ -63,13 +62,6 @@ public class XluaScriptImpl : ScriptImpl
             meta.SetMetaTable(meta);
 
             meta.Set("self", this);
-            Action luaStart = meta.Get<Action>("start");
-            Action luaMain;
-            meta.Get("Main", out luaMain);
-            Action luaUpdate;
-            meta.Get("Update", out luaUpdate);
-            Action luaOnGui;
-            meta.Get("OnGUI", out luaOnGui);
 
             LuaFunction luaLogic;
             meta.Get(functionName, out luaLogic);
