@@ -588,19 +588,19 @@ public class Car : DynamicObject
             {
                 var mirror_left = TfBody.Find("door/door_lf/mirror_left");
                 var d_camera_left = TfBody.Find("door/door_lf/d_camera_left");
-                var mileft = Resources.Load("Camera/MirrorLeftCamera");
+                var mirrorLeftCameraAsset = Resources.Load("Camera/MirrorLeftCamera");
                 // A mirror is built only when its surface, its camera anchor and its camera prefab
                 // all exist. The camera's render texture becomes the mirror's main texture.
-                if (mirror_left != null && d_camera_left != null && mileft != null)
+                if (mirror_left != null && d_camera_left != null && mirrorLeftCameraAsset != null)
                 {
-                    var milest = (GameObject)GameObject.Instantiate(mileft);
-                    milest.transform.parent = d_camera_left;
-                    milest.transform.localPosition = Vector3.zero;
-                    milest.transform.localRotation = Quaternion.identity;
-                    milest.transform.localScale = Vector3.one;
-                    var milerts = milest.GetComponent<Camera>().targetTexture;
+                    var mirrorLeftCamera = (GameObject)GameObject.Instantiate(mirrorLeftCameraAsset);
+                    mirrorLeftCamera.transform.parent = d_camera_left;
+                    mirrorLeftCamera.transform.localPosition = Vector3.zero;
+                    mirrorLeftCamera.transform.localRotation = Quaternion.identity;
+                    mirrorLeftCamera.transform.localScale = Vector3.one;
+                    var mirrorLeftTexture = mirrorLeftCamera.GetComponent<Camera>().targetTexture;
                     mirror_left.GetComponent<MeshRenderer>().material.SetTexture("_MainTex" ,
-                        milerts);
+                        mirrorLeftTexture);
                 }
                 else
                 {
@@ -611,17 +611,17 @@ public class Car : DynamicObject
             {
                 var mirror_right = TfBody.Find("door/door_rf/mirror_right");
                 var d_camera_right = TfBody.Find("door/door_rf/d_camera_right");
-                var miright = Resources.Load("Camera/MirrorRightCamera");
-                if (mirror_right != null && d_camera_right != null && miright != null)
+                var mirrorRightCameraAsset = Resources.Load("Camera/MirrorRightCamera");
+                if (mirror_right != null && d_camera_right != null && mirrorRightCameraAsset != null)
                 {
-                    var mirst = (GameObject)GameObject.Instantiate(miright);
-                    mirst.transform.parent = d_camera_right;
-                    mirst.transform.localPosition = Vector3.zero;
-                    mirst.transform.localRotation = Quaternion.identity;
-                    mirst.transform.localScale = Vector3.one;
-                    var mirrts = mirst.GetComponent<Camera>().targetTexture;
+                    var mirrorRightCamera = (GameObject)GameObject.Instantiate(mirrorRightCameraAsset);
+                    mirrorRightCamera.transform.parent = d_camera_right;
+                    mirrorRightCamera.transform.localPosition = Vector3.zero;
+                    mirrorRightCamera.transform.localRotation = Quaternion.identity;
+                    mirrorRightCamera.transform.localScale = Vector3.one;
+                    var mirrorRightTexture = mirrorRightCamera.GetComponent<Camera>().targetTexture;
                     mirror_right.GetComponent<MeshRenderer>().material.SetTexture("_MainTex" ,
-                        mirrts);
+                        mirrorRightTexture);
                 }
                 else
                 {
@@ -632,17 +632,17 @@ public class Car : DynamicObject
             {
                 var mirror_middle = TfBody.Find("mirror_middle");
                 var d_camera_middle = TfBody.Find("d_camera_middle");
-                var mimiddle = Resources.Load("Camera/MirrorMiddleCamera");
-                if (mirror_middle != null && d_camera_middle != null && mimiddle != null)
+                var mirrorMiddleCameraAsset = Resources.Load("Camera/MirrorMiddleCamera");
+                if (mirror_middle != null && d_camera_middle != null && mirrorMiddleCameraAsset != null)
                 {
-                    var mimst = (GameObject)GameObject.Instantiate(mimiddle);
-                    mimst.transform.parent = d_camera_middle;
-                    mimst.transform.localPosition = Vector3.zero;
-                    mimst.transform.localRotation = Quaternion.identity;
-                    mimst.transform.localScale = Vector3.one;
-                    var mimrts = mimst.GetComponent<Camera>().targetTexture;
+                    var mirrorMiddleCamera = (GameObject)GameObject.Instantiate(mirrorMiddleCameraAsset);
+                    mirrorMiddleCamera.transform.parent = d_camera_middle;
+                    mirrorMiddleCamera.transform.localPosition = Vector3.zero;
+                    mirrorMiddleCamera.transform.localRotation = Quaternion.identity;
+                    mirrorMiddleCamera.transform.localScale = Vector3.one;
+                    var mirrorMiddleTexture = mirrorMiddleCamera.GetComponent<Camera>().targetTexture;
                     mirror_middle.GetComponent<MeshRenderer>().material.SetTexture("_MainTex" ,
-                        mimrts);
+                        mirrorMiddleTexture);
                 }
                 else
                 {

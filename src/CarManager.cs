@@ -72,7 +72,7 @@ public class CarManager
         CarAsyncRequest request = car.InitAsync(id, setting, carCallback, state);
         request.UID = id;
 
-        car.HitSomethingEvent += OnSomething;
+        car.HitSomethingEvent += OnHitSomething;
         return request;
     }
 
@@ -87,7 +87,7 @@ public class CarManager
         _createdCars[id] = car;
         _createdCarIDs = new List<int>(_createdCars.Keys);
         car.Init(id, setting, vehicleHolder.transform);
-        car.HitSomethingEvent += OnSomething;
+        car.HitSomethingEvent += OnHitSomething;
         return id;
     }
 
@@ -99,7 +99,7 @@ public class CarManager
             if (_createdCars[id] != null)
             {
                 _createdCars[id].UnInit();
-                _createdCars[id].HitSomethingEvent -= OnSomething;
+                _createdCars[id].HitSomethingEvent -= OnHitSomething;
                 if (_createdCars[id].gameObject != null)
                 {
                     GameObject.DestroyImmediate(_createdCars[id].gameObject);
@@ -127,7 +127,7 @@ public class CarManager
             if (_createdCars[id] != null)
             {
                 _createdCars[id].UnInit();
-                _createdCars[id].HitSomethingEvent -= OnSomething;
+                _createdCars[id].HitSomethingEvent -= OnHitSomething;
                 if (_createdCars[id].gameObject != null)
                 {
                     GameObject.DestroyImmediate(_createdCars[id].gameObject);
@@ -141,7 +141,7 @@ public class CarManager
         _vehicleID = 1000;
     }
 
-    private void OnSomething(Transform self, List<RaycastHit> hitList)
+    private void OnHitSomething(Transform self, List<RaycastHit> hitList)
     {
         var selfHashCode = self.GetHashCode();
         for (int i = 0; i < hitList.Count; i++)

@@ -87,7 +87,7 @@ public class CarNPCTrafficControl : CarControl
             }
         }
 
-        // Handingchange lane
+        // Handle change lane
         if (_startChangeLane)
         {
             if (_turnLeft)

@@ -530,9 +530,9 @@ public class DynamicObject : MonoBehaviour
     private void Move()
     {
         //挡位
-        float gearSpeedCeoff = CurStatus.Gear > 0 ? 1f - CurStatus.Gear * 0.1f : 1f;
+        float gearSpeedCoeff = CurStatus.Gear > 0 ? 1f - CurStatus.Gear * 0.1f : 1f;
         //计算加速度
-        CurStatus.Acceleration = CurAttribute.Acceleration * CurInput.Front * gearSpeedCeoff - CurAttribute.Deceleration * CurInput.Back;
+        CurStatus.Acceleration = CurAttribute.Acceleration * CurInput.Front * gearSpeedCoeff - CurAttribute.Deceleration * CurInput.Back;
         //加速度
         CurStatus.Speed += CurStatus.Acceleration * Time.deltaTime;
         //当前速度
@@ -657,7 +657,7 @@ public class DynamicObject : MonoBehaviour
     }
     #endregion
 
-    #region ontrol
+    #region control
 
     /// <summary>
     /// 开始运行

@@ -63,21 +63,21 @@ public class Lane : MonoBehaviour
 		// If the lane has fewer than two points the loop never runs, so this default point is
 		// returned with segmentIndex and segmentProjectiveLength left at -1.
 		LanePoint nearestpoint = new LanePoint();
-		float nearestdist = float.MaxValue;
+		float nearestSqrDist = float.MaxValue;
 		segmentIndex = -1;
 		segmentProjectiveLength = -1;
 		for (int i = 1; i < Points.Length; i++)
 		{
-			float dist = 0.0f;
+			float sqrDist = 0.0f;
 			float len = 0.0f;
 
-			LanePoint npd = GetSegmentNearestPoint(targetPoint, i - 1, i, ref dist, ref len);
+			LanePoint npd = GetSegmentNearestPoint(targetPoint, i - 1, i, ref sqrDist, ref len);
 
 			// Compares squared distances; on a tie the earlier segment wins.
-			if (dist >= nearestdist)
+			if (sqrDist >= nearestSqrDist)
 				continue;
 
-			nearestdist = dist;
+			nearestSqrDist = sqrDist;
 			nearestpoint = npd;
 			segmentIndex = i - 1;
 			segmentProjectiveLength = len;
@@ -94,7 +94,7 @@ public class Lane : MonoBehaviour
 		if (Points.Length < 2)
 			return 0;
 
-		float nearestdist = float.MaxValue;
+		float nearestSqrDist = float.MaxValue;
 		float curProjectiveLength = 0;
 		float nearestProjectiveLength = 0;
 		for (int i = 1; i < Points.Length; i++)
@@ -103,12 +103,12 @@ public class Lane : MonoBehaviour
 			// SegmentLength of point i is the length from point i-1 to i, so the running sum gives
 			// the distance from the lane start.
 			float pathLength = Points[i].SegmentLength;
-			float len = 0.0f;
-			GetSegmentNearestPoint(targetPoint, i - 1, i, ref len, ref projectivelen);
+			float sqrDist = 0.0f;
+			GetSegmentNearestPoint(targetPoint, i - 1, i, ref sqrDist, ref projectivelen);
 
-			if (len < nearestdist)
+			if (sqrDist < nearestSqrDist)
 			{
-				nearestdist = len;
+				nearestSqrDist = sqrDist;
 				// Example: segments 4 and 6 long, target projects 2 along the second, result is 4
 				// + 2 = 6.
 				nearestProjectiveLength = curProjectiveLength + projectivelen;
@@ -301,20 +301,20 @@ public class Lane : MonoBehaviour
 		// Requires at least two points; the new point extends the direction of the last segment by
 		// dist.
 		Point lastPt = Points[Points.Length - 2];
-		Point ponitPt = Points[Points.Length - 1];
+		Point pointPt = Points[Points.Length - 1];
 
 		Transform transform2D = Utility.CreateGameObject(_transform, "Point_" + Points.Length).transform;
-		transform2D.position = ponitPt.transform.position + ((ponitPt.transform.position - lastPt.transform.position).normalized * dist);
+		transform2D.position = pointPt.transform.position + ((pointPt.transform.position - lastPt.transform.position).normalized * dist);
 		Point pt = transform2D.gameObject.AddComponent<Point>();
 
-		if (ponitPt.NextPt != null)
+		if (pointPt.NextPt != null)
 		{
 			// Carries over any link into a following lane before the new point becomes the end.
-			pt.NextPt = ponitPt.NextPt;
+			pt.NextPt = pointPt.NextPt;
 		}
 
-		pt.LastPt = ponitPt;
-		ponitPt.NextPt = pt;
+		pt.LastPt = pointPt;
+		pointPt.NextPt = pt;
 
 		UpdatePoint();
 		_checkTransformChildrenChanged = true;
@@ -464,25 +464,25 @@ public class Lane : MonoBehaviour
 			Transform item = _transform.GetChild(i);
 
 			float px, py, pz;
-			var ppx = (int)(item.localPosition.x * 1000) % 10;
+			var thirdDigit = (int)(item.localPosition.x * 1000) % 10;
 			// Example: x = 1.237 gives third digit 7 ≥ 5, so (int)(123.7 + 1) / 100 = 1.24.
-			px = ppx >= 5 ? (int)(item.localPosition.x * 100 + 1) / 100.0f : (int)(item.localPosition.x * 100) / 100.0f;
-			ppx = (int)(item.localPosition.y * 1000) % 10;
-			py = ppx >= 5 ? (int)(item.localPosition.y * 100 + 1) / 100.0f : (int)(item.localPosition.y * 100) / 100.0f;
-			ppx = (int)(item.localPosition.z * 1000) % 10;
-			pz = ppx >= 5 ? (int)(item.localPosition.z * 100 + 1) / 100.0f : (int)(item.localPosition.z * 100) / 100.0f;
+			px = thirdDigit >= 5 ? (int)(item.localPosition.x * 100 + 1) / 100.0f : (int)(item.localPosition.x * 100) / 100.0f;
+			thirdDigit = (int)(item.localPosition.y * 1000) % 10;
+			py = thirdDigit >= 5 ? (int)(item.localPosition.y * 100 + 1) / 100.0f : (int)(item.localPosition.y * 100) / 100.0f;
+			thirdDigit = (int)(item.localPosition.z * 1000) % 10;
+			pz = thirdDigit >= 5 ? (int)(item.localPosition.z * 100 + 1) / 100.0f : (int)(item.localPosition.z * 100) / 100.0f;
 
 			for (int j = i - 1; j > -1; j--)
 			{
 				Transform lastItem = _transform.GetChild(j);
 
 				float lx, ly, lz;
-				ppx = (int)(lastItem.localPosition.x * 1000) % 10;
-				lx = ppx >= 5 ? (int)(lastItem.localPosition.x * 100 + 1) / 100.0f : (int)(lastItem.localPosition.x * 100) / 100.0f;
-				ppx = (int)(lastItem.localPosition.y * 1000) % 10;
-				ly = ppx >= 5 ? (int)(lastItem.localPosition.y * 100 + 1) / 100.0f : (int)(lastItem.localPosition.y * 100) / 100.0f;
-				ppx = (int)(lastItem.localPosition.z * 1000) % 10;
-				lz = ppx >= 5 ? (int)(lastItem.localPosition.z * 100 + 1) / 100.0f : (int)(lastItem.localPosition.z * 100) / 100.0f;
+				thirdDigit = (int)(lastItem.localPosition.x * 1000) % 10;
+				lx = thirdDigit >= 5 ? (int)(lastItem.localPosition.x * 100 + 1) / 100.0f : (int)(lastItem.localPosition.x * 100) / 100.0f;
+				thirdDigit = (int)(lastItem.localPosition.y * 1000) % 10;
+				ly = thirdDigit >= 5 ? (int)(lastItem.localPosition.y * 100 + 1) / 100.0f : (int)(lastItem.localPosition.y * 100) / 100.0f;
+				thirdDigit = (int)(lastItem.localPosition.z * 1000) % 10;
+				lz = thirdDigit >= 5 ? (int)(lastItem.localPosition.z * 100 + 1) / 100.0f : (int)(lastItem.localPosition.z * 100) / 100.0f;
 
 				if (px == lx && py == ly && pz == lz)
 				{
@@ -854,8 +854,7 @@ public class Lane : MonoBehaviour
 			result.Direction = forward;
 		}
 
-		// Returned as squared distance despite callers naming it dist or len; only used for
-		// comparison.
+		// Returned as squared distance; only used for comparison.
 		sqrDistance = (point - result.Position).sqrMagnitude;
 
 		return result;

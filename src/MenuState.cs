@@ -155,7 +155,7 @@ public class MenuState : State
     {
     }
 
-    Action _SwitchCarModel_carCallback;
+    Action _switchCarModelCallback;
 
     /// <summary>
     /// 单个车模切换
@@ -163,13 +163,13 @@ public class MenuState : State
     /// <param name="carArchive"></param>
     public void SwitchCarModel(CarArchive carArchive, Action callback)
     {
-        _SwitchCarModel_carCallback = callback;
+        _switchCarModelCallback = callback;
 
         if (carArchive == null)
         {
-            if (_SwitchCarModel_carCallback != null)
+            if (_switchCarModelCallback != null)
             {
-                _SwitchCarModel_carCallback();
+                _switchCarModelCallback();
             }
             return;
         }
@@ -198,9 +198,9 @@ public class MenuState : State
         {
             tfCar.gameObject.SetActive(true);
             CpCar = tfCar.GetComponent<Car>();
-            if (_SwitchCarModel_carCallback != null)
+            if (_switchCarModelCallback != null)
             {
-                _SwitchCarModel_carCallback();
+                _switchCarModelCallback();
             }
         }
         else
@@ -287,9 +287,9 @@ public class MenuState : State
         {
             CpCar = cpCar;
         }
-        if (_SwitchCarModel_carCallback != null)
+        if (_switchCarModelCallback != null)
         {
-            _SwitchCarModel_carCallback();
+            _switchCarModelCallback();
         }
     }
     /// <summary>

@@ -85,7 +85,7 @@ public class NPCManager
     private bool _start;
     private bool _willTwoWay;
     public TaskManager TaskMgr = new TaskManager();
-    private List<int> _RoadwayLaneIndexMemory = new List<int>();
+    private List<int> _roadwayLaneIndexMemory = new List<int>();
     private List<int> _reverseRoadwayLaneIndexMemory = new List<int>();
     private List<Car> _createdCars = new List<Car>();
     private List<Car> _reverseCreatedCars = new List<Car>();
@@ -93,9 +93,9 @@ public class NPCManager
     private List<Car> _createdExtCars = new List<Car>();
     private List<Car> _reverseCreatedExtCars = new List<Car>();
 
-    private List<Car> CacheNPC1Cars = new List<Car>();
-    private List<Car> CacheNPC2Cars = new List<Car>();
-    private List<Car> CacheNPC3Cars = new List<Car>();
+    private List<Car> CacheTrafficCars = new List<Car>();
+    private List<Car> CacheAICars = new List<Car>();
+    private List<Car> CachePoliceCars = new List<Car>();
 
     public void Init(CarSetting templateSetting, List<string> trafficCarDataNames, List<string> aiCarDataNames, List<string> extNoHitCarDataNames, List<string> extCashCarDataNames, List<string> extRacingCarDataNames, Action onCompleted)
     {
@@ -140,7 +140,7 @@ public class NPCManager
             int poolCarsTrafficCount = PoolCars - poolCarsAiCount;
             // Only tops the traffic cache up to the traffic count. The bound is re-read on every
             // pass, so cars already in the cache reduce the number created.
-            for (int i = 0; i < (poolCarsTrafficCount - CacheNPC1Cars.Count); ++i)
+            for (int i = 0; i < (poolCarsTrafficCount - CacheTrafficCars.Count); ++i)
             {
                 CreateNPC(CarSetting.CarControlType.NPCTraffic, i);
             }
@@ -219,7 +219,7 @@ public class NPCManager
     {
         TaskMgr.ClearTasks();
         ClearNPC();
-        _RoadwayLaneIndexMemory.Clear();
+        _roadwayLaneIndexMemory.Clear();
         _reverseRoadwayLaneIndexMemory.Clear();
         _createdCars.Clear();
         _reverseCreatedCars.Clear();
@@ -418,9 +418,9 @@ public class NPCManager
                 // The Contains check stops a car that is removed twice, for example by OnCarOver
                 // and then by recycling, from entering the cache twice. Only traffic cars are put
                 // back in the cache; other types are just parked.
-                if (!Instance.CacheNPC1Cars.Contains(car))
+                if (!Instance.CacheTrafficCars.Contains(car))
                 {
-                    Instance.CacheNPC1Cars.Add(car);
+                    Instance.CacheTrafficCars.Add(car);
                 }
                 break;
         }
@@ -533,67 +533,67 @@ public class NPCManager
         int Index = 0;
         if (IsPolice)
         {
-            // One draw over the combined caches. Indices below the NPC1 count take a traffic car;
+            // One draw over the combined caches. Indices below the traffic count take a traffic car;
             // the rest map into the police or AI cache.
-            Index = UnityEngine.Random.Range(0, CacheNPC1Cars.Count + CacheNPC3Cars.Count);
+            Index = UnityEngine.Random.Range(0, CacheTrafficCars.Count + CachePoliceCars.Count);
         }
         else
         {
-            Index = UnityEngine.Random.Range(0, CacheNPC1Cars.Count + CacheNPC2Cars.Count);
+            Index = UnityEngine.Random.Range(0, CacheTrafficCars.Count + CacheAICars.Count);
         }
 
         // If both caches are empty, Range(0, 0) returns 0. That falls to the second branch, which
         // returns at its empty check.
-        if (Index < CacheNPC1Cars.Count)
+        if (Index < CacheTrafficCars.Count)
         {
-            if (CacheNPC1Cars.Count <= 0)
+            if (CacheTrafficCars.Count <= 0)
             {
                 Debug.LogWarning("[NPCCarManager.SpawnNPC] CacheCars is 0");
                 return;
             }
-            createdCar = CacheNPC1Cars[Index];
-            CacheNPC1Cars.RemoveAt(Index);
+            createdCar = CacheTrafficCars[Index];
+            CacheTrafficCars.RemoveAt(Index);
         }
         else
         {
-            int index2 = Index - CacheNPC1Cars.Count;
+            int index2 = Index - CacheTrafficCars.Count;
             if (IsPolice)
             {
-                if (CacheNPC3Cars.Count <= 0)
+                if (CachePoliceCars.Count <= 0)
                 {
                     Debug.LogWarning("[NPCCarManager.SpawnNPC] CachePoliceCars is 0");
                     return;
                 }
-                createdCar = CacheNPC3Cars[index2];
-                CacheNPC3Cars.RemoveAt(index2);
+                createdCar = CachePoliceCars[index2];
+                CachePoliceCars.RemoveAt(index2);
             }
             else
             {
-                if (CacheNPC2Cars.Count <= 0)
+                if (CacheAICars.Count <= 0)
                 {
                     Debug.LogWarning("[NPCCarManager.SpawnNPC] CacheAICars is 0");
                     return;
                 }
-                createdCar = CacheNPC2Cars[index2];
-                CacheNPC2Cars.RemoveAt(index2);
+                createdCar = CacheAICars[index2];
+                CacheAICars.RemoveAt(index2);
             }
         }
         if (SpawnSetting.OneWay)
         {
             // Remembers the last two lanes. Of the four lanes, two always remain, so a car never
             // spawns in a lane used by either of the previous two spawns.
-            while (_RoadwayLaneIndexMemory.Count > 2)
+            while (_roadwayLaneIndexMemory.Count > 2)
             {
-                _RoadwayLaneIndexMemory.RemoveAt(0);
+                _roadwayLaneIndexMemory.RemoveAt(0);
             }
             var availIndexList = new List<int>();
 
             for (int i = 0; i < 4; i++)
             {
                 bool isDup = false;
-                for (int k = 0; k < _RoadwayLaneIndexMemory.Count; k++)
+                for (int k = 0; k < _roadwayLaneIndexMemory.Count; k++)
                 {
-                    if (i == _RoadwayLaneIndexMemory[k])
+                    if (i == _roadwayLaneIndexMemory[k])
                     {
                         isDup = true;
                         break;
@@ -606,29 +606,29 @@ public class NPCManager
                 }
             }
             availIndex = availIndexList[UnityEngine.Random.Range(0, availIndexList.Count)];
-            _RoadwayLaneIndexMemory.Add(availIndex);
+            _roadwayLaneIndexMemory.Add(availIndex);
 
-            if (_RoadwayLaneIndexMemory.Count > 2)
+            if (_roadwayLaneIndexMemory.Count > 2)
             {
-                _RoadwayLaneIndexMemory.RemoveAt(0);
+                _roadwayLaneIndexMemory.RemoveAt(0);
             }
         }
         else
         {
             // Two-way forward traffic uses only lanes 2 and 3 and remembers one lane, so spawns
             // alternate between them. A lane 0 or 1 left over from one-way mode blocks neither.
-            while (_RoadwayLaneIndexMemory.Count > 1)
+            while (_roadwayLaneIndexMemory.Count > 1)
             {
-                _RoadwayLaneIndexMemory.RemoveAt(0);
+                _roadwayLaneIndexMemory.RemoveAt(0);
             }
 
             var availIndexList = new List<int>();
             for (int i = 2; i < 4; i++)
             {
                 bool isDup = false;
-                for (int k = 0; k < _RoadwayLaneIndexMemory.Count; k++)
+                for (int k = 0; k < _roadwayLaneIndexMemory.Count; k++)
                 {
-                    if (i == _RoadwayLaneIndexMemory[k])
+                    if (i == _roadwayLaneIndexMemory[k])
                     {
                         isDup = true;
                         break;
@@ -642,11 +642,11 @@ public class NPCManager
             }
 
             availIndex = availIndexList[UnityEngine.Random.Range(0, availIndexList.Count)];
-            _RoadwayLaneIndexMemory.Add(availIndex);
+            _roadwayLaneIndexMemory.Add(availIndex);
 
-            if (_RoadwayLaneIndexMemory.Count > 1)
+            if (_roadwayLaneIndexMemory.Count > 1)
             {
-                _RoadwayLaneIndexMemory.RemoveAt(0);
+                _roadwayLaneIndexMemory.RemoveAt(0);
             }
         }
         AddNPCCar(createdCar, availIndex, false, _lastRoadwayObj, _lastRoadwayMileage);
@@ -681,14 +681,14 @@ public class NPCManager
 
         Car createdCar = null;
         // Oncoming cars come only from the traffic cache.
-        if (CacheNPC1Cars.Count <= 0)
+        if (CacheTrafficCars.Count <= 0)
         {
             Debug.LogWarning("[NPCCarManager.ReverseSpawnNPC] CacheCars is null");
             return;
         }
-        int index = UnityEngine.Random.Range(0, CacheNPC1Cars.Count);
-        createdCar = CacheNPC1Cars[index];
-        CacheNPC1Cars.RemoveAt(index);
+        int index = UnityEngine.Random.Range(0, CacheTrafficCars.Count);
+        createdCar = CacheTrafficCars[index];
+        CacheTrafficCars.RemoveAt(index);
 
 
         while (_reverseRoadwayLaneIndexMemory.Count > 1)

@@ -25,23 +25,23 @@ public class UICurrencyWidget
     {
         // (Integer part)
         // appears when values are x >= 1000000
-        float middlePart = Mathf.Floor(currencyCount / 1000000);
+        float millionsPart = Mathf.Floor(currencyCount / 1000000);
 
         // appears when values are 1000 <= x < 1000000
-        float smallPart = Mathf.Floor((currencyCount % 1000000) / 1000);
+        float thousandsPart = Mathf.Floor((currencyCount % 1000000) / 1000);
 
         // appears when values are x < 1000
-        float zeroPart = currencyCount % 1000; // last 3 digits
+        float unitsPart = currencyCount % 1000; // last 3 digits
 
         string fullValue = string.Empty;
-        if (middlePart >= 1)
+        if (millionsPart >= 1)
         {
             // The 000 format pads each group, so 1002003 shows as 1,002,003.
-            fullValue = string.Format("{0},{1:000},{2:000}", middlePart, smallPart, zeroPart);
+            fullValue = string.Format("{0},{1:000},{2:000}", millionsPart, thousandsPart, unitsPart);
         }
-        else if (smallPart >= 1)
+        else if (thousandsPart >= 1)
         {
-            fullValue = string.Format("{0},{1:000}", smallPart, zeroPart);
+            fullValue = string.Format("{0},{1:000}", thousandsPart, unitsPart);
         }
         else
         {
