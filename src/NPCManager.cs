@@ -533,8 +533,8 @@ public class NPCManager
         int Index = 0;
         if (IsPolice)
         {
-            // One draw over the combined caches. Indices below the traffic count take a traffic car;
-            // the rest map into the police or AI cache.
+            // One draw over the combined caches. Indices below the traffic count take a traffic
+            // car; the rest map into the police or AI cache.
             Index = UnityEngine.Random.Range(0, CacheTrafficCars.Count + CachePoliceCars.Count);
         }
         else
